@@ -1,0 +1,56 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class HatPictureTaker : MonoBehaviour
+{
+
+	private List<HatID> hats;
+	public Transform testHat;
+	public GameObject hatPo;
+	private GameObject hatgo;
+	/// <summary>
+	/// Starts at 1 because each press first saves a screenshot named after hats[listPos - 1], then
+	/// loads hats[listPos].
+	/// </summary>
+	private int listPos = 1;
+
+	void Start ()
+	{
+		this.hats = new List<HatID>((HatID[])System.Enum.GetValues(typeof(HatID)));
+		this.hatPo.gameObject.SetActive(false);
+	}
+	
+	void Update ()
+	{
+		if(Input.GetKeyDown(KeyCode.P))
+		{
+			StartCoroutine( this.TakePhotos());
+		}
+	}
+
+	IEnumerator TakePhotos()
+	{
+		// Capture, destroy and load happen on separate frames, so the screenshot still shows the
+		// hat from the previous press.
+		yield return null;
+		Application.CaptureScreenshot(this.hats[this.listPos - 1].ToString() + ".png");
+		HatID hat = this.hats[this.listPos];
+		this.listPos ++;
+		yield return null;
+
+		if(this.hatgo != null)
+		{
+			GameObject.Destroy(this.hatgo);
+		}
+		yield return null;
+
+		// Always uses the man01 prop prefix and places the hat with the offsets stored on its Hat
+		// component.
+		this.hatgo = Instantiate(Resources.Load("Hat/MF_character_man01_prop_" + hat.ToString()), this.testHat) as GameObject;
+		Hat hatscirpt = this.hatgo.GetComponent<Hat>();
+		this.hatgo.transform.localPosition = hatscirpt.localPosition;
+		this.hatgo.transform.localRotation = Quaternion.Euler(hatscirpt.localRotation);
+		this.hatgo.transform.localScale = hatscirpt.localScale;
+	}
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class RigidBodySpeedLimit : MonoBehaviour {
+	public float speedLimit = 100f;
+	public bool limitY;
+	private Rigidbody myRigidBody;
+
+	void Awake () {
+		myRigidBody = GetComponent<Rigidbody>();
+	}
+	
+	void FixedUpdate () {
+		// With limitY the whole velocity is capped. Otherwise only horizontal speed is capped and
+		// vertical speed is kept. For example, limit 100 turns (120, -50, 160) into (60, -50, 80).
+		if (limitY) {
+			if (myRigidBody.velocity.sqrMagnitude > (speedLimit*speedLimit) ) {
+				myRigidBody.velocity = speedLimit*myRigidBody.velocity.normalized;
+			}
+		} else {
+			Vector3 data = myRigidBody.velocity;
+			Vector3 temp = data;
+			temp.y = 0;
+			if (temp.sqrMagnitude > (speedLimit*speedLimit) ) {
+				temp = speedLimit*temp.normalized;
+				temp.y = data.y;
+				myRigidBody.velocity = temp;
+			}
+		}
+	}
+}
