@@ -97,9 +97,10 @@ public class ControllerInputManager : Singleton<ControllerInputManager>
         if (playerControllerPairs.ContainsKey(controllerID)) {
             playerControllerPairs.Remove(controllerID);
         }
-        // The counter always goes back by one, so call this only for the id returned most
-        // recently.
-        nextControllerID--;
+        // A gamepad's counter goes back by one, so call this only for the id returned most
+        // recently. The keyboard never took a number.
+        if (controllerID != ControllerID.KB)
+            nextControllerID--;
     }
 
     public void ClearControllerPairs()

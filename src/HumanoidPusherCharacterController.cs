@@ -78,8 +78,9 @@ public class HumanoidPusherCharacterController : Pusher
         }
     }
 
-    public void OnCollisionEnter(Collision collision)
+    public override void OnCollisionEnter(Collision collision)
     {
+        base.OnCollisionEnter(collision);
         animator.OnCollisionEnter(collision);
     }
 

@@ -93,12 +93,13 @@ public class LevelInfo
 
     /// <summary>
     /// Stars only ever rise. The highest tier is checked first, so one score can jump several
-    /// stars: 1 earned plus a 950 score gives earnedStars 3 and newStars 2. newStars is set only
-    /// when the rating rises; otherwise it keeps its last value.
+    /// stars: 1 earned plus a 950 score gives earnedStars 3 and newStars 2. newStars is 0 when the
+    /// rating does not rise.
     /// </summary>
     public void AddHighestScoreForStar(int newHighestScore)
     {
         Debug.Log("Check star score: " + newHighestScore);
+        newStars = 0;
         if (earnedStars < 3 && newHighestScore >= THREE_STAR_SCORE)
         {
             Debug.Log("earned 3 stars");

@@ -114,7 +114,7 @@ public class MenuSystem : Singleton<MenuSystem> {
         // skips all button navigation.
         if (!driveInput)
         {
-            if (menuSystemInputModule.inputMode != InputModule.InputMode.Buttons)
+            if (menuSystemInputModule.inputMode == InputModule.InputMode.Buttons)
             {
                 // A squared magnitude above 1 means the mouse moved more than one unit this frame.
                 // Smaller jitter does not switch modes.
@@ -134,9 +134,9 @@ public class MenuSystem : Singleton<MenuSystem> {
 
         }
 
-        // Any keyboard or controller input in button mode hides the cursor, turns off pointer
+        // Any keyboard or controller input in mouse mode hides the cursor, turns off pointer
         // raycasts, clears the input module and reselects a button in the active menu.
-        if ( menuSystemInputModule.inputMode == InputModule.InputMode.Buttons )
+        if ( menuSystemInputModule.inputMode != InputModule.InputMode.Buttons )
 		{
             InputDevice input = ControllerInputManager.instance.GetInputInstance(ControllerID.Any);
             if (input.GetType().IsAssignableFrom(typeof(KeyboardDeviceInput)))
@@ -908,7 +908,7 @@ public class MenuSystem : Singleton<MenuSystem> {
     {
         if (activeScoreboardMenu != null)
         {
-            Destroy(activeScoreboardMenu);
+            Destroy(activeScoreboardMenu.gameObject);
         }
     }
     #endregion

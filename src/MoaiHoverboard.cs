@@ -59,6 +59,7 @@ public class MoaiHoverboard : Pushed {
     }
 	
 	protected override void FixedUpdate () {
+        base.FixedUpdate();
         // Thrust only applies while the Terrain contact count is positive.
         if (hovertouchedTerrainCounts > 0) {
             Vector3 forward = transform.forward;

@@ -171,7 +171,7 @@ public class MultiplayerMenu : FullScreenMenu
                 registeredPlayerList[i].gameObject.SetActive(true);
                 registeredPlayerList[i].text.text = Singleton<MultiplayerController>.instance.registeredPlayers[i].playerName;
                 ControllerID cID = Singleton<MultiplayerController>.instance.registeredPlayers[i].playerControllerID;
-                if (cID == ControllerID.Keyboard){
+                if (cID == ControllerID.KB){
                     registeredPlayerList[i].image.sprite = keyboardIcon;
                 }else if(cID == ControllerID.P1){
                     registeredPlayerList[i].image.sprite = controller1Icon;

@@ -27,7 +27,8 @@ public class PogoPusher : HumanoidPusher {
 	}
 	
 	// Update is called once per frame
-	void Update () {
+	protected override void Update () {
+		base.Update();
 		// While touching nothing, the phase stops advancing once |sin| drops to 0.15. The bounce
 		// holds near the bottom until a Terrain or Pushed contact resumes it.
 		if (touchedTerrainCounts > 0 || Mathf.Abs(Mathf.Sin(sineTimer)) > 0.15f) {

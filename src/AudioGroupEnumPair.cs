@@ -1,0 +1,9 @@
+using System;
+using UnityEngine.Audio;
+
+[Serializable]
+public class AudioGroupEnumPair
+{
+    public AudioGroupEnum groupEnum;
+    public AudioMixerGroup mixerGroup;
+}

@@ -1,0 +1,9 @@
+public enum GameCameraMode
+{
+    None,
+    InRoundEnter,
+    InRoundMain,
+    InRoundNearTarget,
+    EndRound,
+    EndGame
+}

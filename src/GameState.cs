@@ -1,0 +1,10 @@
+public enum GameState
+{
+    None,
+    Loading,
+    StartGame,
+    StartRound,
+    InRound,
+    EndRound,
+    EndGame
+}

@@ -1,0 +1,5 @@
+public enum MenuTransition
+{
+    none,
+    slide
+}

@@ -1,0 +1,7 @@
+public enum PopUpMenus
+{
+    confirmation,
+    addPlayer,
+    textEntry,
+    genericTextEntry
+}

@@ -1,0 +1,7 @@
+public enum RoundState
+{
+    None,
+    StartRound,
+    InRound,
+    EndRound
+}

@@ -1,0 +1,76 @@
+// Stand-in for Unity's event data (UnityEngine.EventSystems): AbstractEventData, BaseEventData, AxisEventData, PointerEventData, RaycastResult.
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    public enum MoveDirection { Left, Up, Right, Down, None }
+
+    public abstract class AbstractEventData
+    {
+        protected bool m_Used;
+        public virtual void Reset() { m_Used = false; }
+        public virtual void Use() { m_Used = true; }
+        public virtual bool used { get { return m_Used; } }
+    }
+
+    public class BaseEventData : AbstractEventData
+    {
+        readonly EventSystem m_EventSystem;
+        public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
+        // Setting it selects through the event system (deselect/select events).
+        public GameObject selectedObject
+        {
+            get { return m_EventSystem.currentSelectedGameObject; }
+            set { m_EventSystem.SetSelectedGameObject(value, this); }
+        }
+    }
+
+    public class AxisEventData : BaseEventData
+    {
+        public Vector2 moveVector { get; set; }
+        public MoveDirection moveDir { get; set; }
+        public AxisEventData(EventSystem eventSystem) : base(eventSystem) { moveVector = Vector2.zero; moveDir = MoveDirection.None; }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject;
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
+
+        GameObject m_PointerPress;
+        public List<GameObject> hovered = new List<GameObject>();
+        public GameObject pointerEnter { get; set; }
+        public GameObject lastPress { get; private set; }
+        public GameObject rawPointerPress { get; set; }
+        public GameObject pointerDrag { get; set; }
+        public RaycastResult pointerCurrentRaycast { get; set; }
+        public RaycastResult pointerPressRaycast { get; set; }
+        public bool eligibleForClick { get; set; }
+        public int pointerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 delta { get; set; }
+        public Vector2 pressPosition { get; set; }
+        public float clickTime { get; set; }
+        public int clickCount { get; set; }
+        public Vector2 scrollDelta { get; set; }
+        public bool useDragThreshold { get; set; }
+        public bool dragging { get; set; }
+        public InputButton button { get; set; }
+
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { pointerId = -1; useDragThreshold = true; }
+
+        // A new press target remembers the previous one as lastPress (used for multi-click counting).
+        public GameObject pointerPress
+        {
+            get { return m_PointerPress; }
+            set { if (m_PointerPress == value) return; lastPress = m_PointerPress; m_PointerPress = value; }
+        }
+
+        public bool IsPointerMoving() { return delta.sqrMagnitude > 0f; }
+    }
+}
