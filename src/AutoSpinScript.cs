@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Spins its transform about its local axes by spinSpeed degrees per second.
+/// Spins its transform about its local axes by spinSpeed turns per second (the helicopter's rotor
+/// idles at 1.5 and speeds up to 2.5).
 /// </summary>
 public class AutoSpinScript : MonoBehaviour
 {
@@ -9,6 +10,7 @@ public class AutoSpinScript : MonoBehaviour
 
     void Update()
     {
-        transform.Rotate(spinSpeed.x * Time.deltaTime, spinSpeed.y * Time.deltaTime, spinSpeed.z * Time.deltaTime);
+        Vector3 angles = spinSpeed * 360f * Time.deltaTime;
+        transform.Rotate(angles.x, angles.y, angles.z);
     }
 }

@@ -23,8 +23,8 @@ public class LevelDefinition : MonoBehaviour
     public float endGameTargetAngle;
     public float monumentFogDistance;
 
-    [SerializeField]
-    private List<RoundInstance> rounds;
+    // The level's rounds in play order.
+    public List<RoundInstance> rounds;
 
     // Shared impact effect for the pushed objects of every round (Pushed.DoCollisionEffect).
     public PSPool impactPSPool;
@@ -37,6 +37,8 @@ public class LevelDefinition : MonoBehaviour
     {
         if (impactPSPool == null)
             impactPSPool = GetComponent<PSPool>();
+        if (rounds == null)
+            rounds = new List<RoundInstance>();
 
         for (int i = 0; i < rounds.Count; i++)
         {

@@ -69,12 +69,25 @@ namespace UnityEngine
                 bool stub = t.Assembly == s_stubs;
                 foreach (var f in t.GetFields(Fields))
                 {
-                    if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     if (stub || (!f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serializable(f.FieldType)))
                         list.Add(f);
                 }
             }
             return s_fields[type] = list.ToArray();
+        }
+
+        // A deserialized script never holds null in a serialized string, list, array or plain class field.
+        internal static void FillSerializedDefaults(object target)
+        {
+            foreach (var f in SerializedFields(target.GetType()))
+            {
+                var t = f.FieldType;
+                if (f.GetValue(target) != null || t.Assembly == s_stubs || typeof(Object).IsAssignableFrom(t) || t.IsValueType) continue;
+                if (t == typeof(string)) f.SetValue(target, "");
+                else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.GetConstructor(Type.EmptyTypes) != null && !typeof(UnityEventBase).IsAssignableFrom(t)) f.SetValue(target, Activator.CreateInstance(t));
+            }
         }
 
         static bool Serializable(Type t)

@@ -38,6 +38,8 @@ namespace UnityEngine
             }
             Broadcast("Update");
             RunCoroutines();
+            foreach (var mb in s_behaviours.ToArray()) // the animation pass: IK callbacks beside an enabled Animator
+                if (mb.m_started && Runnable(mb) && mb.GetComponent<Animator>() is Animator a && a.enabled) SendTo(mb, "OnAnimatorIK", 0);
             Broadcast("LateUpdate");
             ProcessDestroys();
         }

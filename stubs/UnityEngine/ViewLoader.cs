@@ -81,6 +81,7 @@ namespace UnityEngine
                             var type = tn == null ? null : FindType(tn);
                             if (type == null || !typeof(Component).IsAssignableFrom(type)) { ctx.Error(path + "/$type", $"unknown or ambiguous component type '{tn}'"); continue; }
                             var comp = go.AddComponent(type);
+                            if (type.Assembly != typeof(Component).Assembly) Cloner.FillSerializedDefaults(comp);
                             if (c.TryGetProperty("$enabled", out var en) && comp is Behaviour b) b.enabled = en.GetBoolean();
                             ctx.fills.Add((comp, c));
                         }
