@@ -78,18 +78,10 @@ public static class Program
     /// The front-most menu under the canvas (the last one on screen), the selected object and the
     /// texts shown in that menu.
     /// </summary>
-    static string DescribeScreen()
+    public static string DescribeScreen()
     {
         StringBuilder text = new StringBuilder();
-        Transform canvas = MenuSystem.instance.mainCanvas.transform;
-        float halfWidth = canvas.GetComponent<RectTransform>().rect.width / 2f;
-        Menu front = null;
-        foreach (Transform child in canvas)
-        {
-            Menu menu = child.GetComponent<Menu>();
-            if (menu != null && child.gameObject.activeInHierarchy && Mathf.Abs(child.localPosition.x) < halfWidth)
-                front = menu;
-        }
+        Menu front = FrontMenu();
         GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
         text.Append("[menu] ").AppendLine(front != null ? front.name : "none");
         text.Append("[selected] ").AppendLine(selected != null ? selected.name : "none");
@@ -99,5 +91,19 @@ public static class Program
             text.Append("[texts] ").Append(string.Join(" | ", texts));
         }
         return text.ToString();
+    }
+
+    public static Menu FrontMenu()
+    {
+        Transform canvas = MenuSystem.instance.mainCanvas.transform;
+        float halfWidth = canvas.GetComponent<RectTransform>().rect.width / 2f;
+        Menu front = null;
+        foreach (Transform child in canvas)
+        {
+            Menu menu = child.GetComponent<Menu>();
+            if (menu != null && child.gameObject.activeInHierarchy && Mathf.Abs(child.localPosition.x) < halfWidth)
+                front = menu;
+        }
+        return front;
     }
 }

@@ -9,8 +9,9 @@ using UnityEngine.UI;
 
 public static class LevelScene
 {
-    // Where each round's pushed object starts, relative to its target.
-    public static readonly Vector3 PushedOffset = new Vector3(0f, 0f, -3f);
+    // Where each round's pushed object starts, relative to its target: beyond the target's fade
+    // distance (4.5), as a round's pushed object starts away from its target.
+    public static readonly Vector3 PushedOffset = new Vector3(0f, 0f, -6f);
 
     public static void Register(LevelNames level, int rounds = 10)
     {
@@ -80,7 +81,8 @@ public static class LevelScene
         Pushed pushed = (Pushed)Add(pushedGO, level == LevelNames.Bayon ? typeof(BayonPushed) : level == LevelNames.Colosseum ? typeof(ColosseumPushed) : typeof(Pushed));
         pushed.myRigidBody = pushedGO.AddComponent<Rigidbody>();
         pushed.collisionSounds = new[] { SoundEnum.StoneHit0, SoundEnum.StoneHit1 };
-        HumanoidPusher pusher = Humanoid<HumanoidPusher>(go.transform, "Pusher", new Vector3(2f, 0f, -5f));
+        HumanoidPusher pusher = Humanoid<HumanoidPusher>(go.transform, "Pusher", new Vector3(0f, 0f, -8f));
+        pusher.isLeft = true;
         pusher.twoPlayerInstructions.AddRange(new[] { CoopBehaviour.AssignLeftPlayer1, CoopBehaviour.DuplicateLeftPlayer2 });
         pusher.threePlayerInstructions.AddRange(new[] { CoopBehaviour.AssignLeftPlayer1, CoopBehaviour.DuplicateLeftPlayer2, CoopBehaviour.DuplicateLeftPlayer3 });
         pusher.fourPlayerInstructions.AddRange(new[] { CoopBehaviour.AssignLeftPlayer1, CoopBehaviour.DuplicateLeftPlayer2, CoopBehaviour.DuplicateLeftPlayer3, CoopBehaviour.DuplicateLeftPlayer4 });

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class MatchTest
@@ -34,10 +33,9 @@ public class MatchTest
         var problems = new List<string>();
         Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) problems.Add(text); };
         Application.logMessageReceived += log;
+        string save = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "match-test-" + Guid.NewGuid())).FullName;
         try
         {
-            string save = Path.Combine(Path.GetTempPath(), "match-test-" + Guid.NewGuid());
-            Directory.CreateDirectory(save);
             Boot.Start(save);
             PlayerLoop.RunFrames(2);
             LevelScene.Register(LevelNames.Aqueduct);
@@ -51,13 +49,20 @@ public class MatchTest
             Press(KeyCode.Return);
             Assert.Equal("Ready!", readyUp.readyButtonText.text);
 
-            // The pushed object rests 3 from its target, unturned: 65 (shown 6.5) each round.
+            // Each round the pushed object is shoved 3 units nearer its target (physics is not
+            // simulated: the test gives it the velocity a push would) and rests 3 from it, unturned:
+            // Aqueduct's score is then 65 (shown 6.5).
             InGameUI ui = null;
             for (int round = 1; round <= 10; round++)
             {
                 RunUntil(() => (ui = MenuSystem.instance.GetInGameUI(0)) != null && ui.gameObject.activeInHierarchy
-                    && ui.timerText.text != "" && ui.timerText.text != "60.0", "round " + round + " running");
+                    && ui.circleRadial.fillAmount == 0f && ui.timerText.text != "" && ui.timerText.text != "60.0", "round " + round + " running");
                 Assert.False(readyUp.gameObject.activeInHierarchy);
+                Rigidbody pushed = UnityEngine.Object.FindObjectsOfType<LevelDefinition>().Single().GetRoundInstance(round - 1).activePushedObject.myRigidBody;
+                pushed.velocity = new Vector3(0f, 0f, 3f);
+                PlayerLoop.RunFrames(60);
+                pushed.velocity = Vector3.zero;
+                PlayerLoop.RunFrame();
                 if (round == 1)
                 {
                     Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<CharacterMovementTutorial>());
@@ -74,13 +79,13 @@ public class MatchTest
                 Assert.Equal("Player", row.playerName.text.text);
                 Assert.Equal(Enumerable.Range(0, 10).Select(i => i < round ? "6.5" : ""), row.scoreCards.Select(c => c.text.text));
                 Assert.Equal(Points(65 * round), row.totalText.text.text);
+                Assert.Empty(UnityEngine.Object.FindObjectsOfType<PushedLockTutorial>());
                 Press(KeyCode.Return);
                 Assert.False(MenuSystem.instance.ScoreboardActive());
             }
 
             EndGameMenu end = null;
-            RunUntil(() => (end = MenuSystem.instance.GetComponentsInChildren<EndGameMenu>().FirstOrDefault()) != null
-                || (end = MenuSystem.instance.mainCanvas.GetComponentsInChildren<EndGameMenu>().FirstOrDefault()) != null, "end screen", 600);
+            RunUntil(() => (end = MenuSystem.instance.mainCanvas.GetComponentsInChildren<EndGameMenu>().FirstOrDefault()) != null, "end screen", 600);
             PlayerLoop.RunFrames(2);
             EndGameScoreListItem item = end.scoreListParent.GetComponentsInChildren<EndGameScoreListItem>().Single();
             Assert.Equal("Player", item.nameText.text);
@@ -91,6 +96,8 @@ public class MatchTest
         finally
         {
             Application.logMessageReceived -= log;
+            if (Directory.Exists(save))
+                Directory.Delete(save, true);
         }
     }
 }
