@@ -1,4 +1,4 @@
-// Stand-in for Unity's prefab deserialization (UnityEngine): builds asset GameObjects from the JSON views (see CONTRACT "Views").
+// Stand-in for Unity's prefab deserialization (UnityEngine): builds asset GameObjects from the JSON views (format in README.md).
 using System;
 using System.Collections;
 using System.Collections.Generic;
