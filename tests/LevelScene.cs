@@ -1,5 +1,8 @@
 // Test helper: the scenes of a level, which are not written. Register(level) makes <Level>Lighting
 // and <Level>Content, holding what GameController, RoundController and the rounds read from a level.
+// Each round has a left and a right pusher (co-op: 2 players get one each; 3 share the left one,
+// duplicated, and the right one is destroyed; 4 get the left and right ones and a duplicate of each)
+// and a ground tagged Terrain; the pushed object of round freezeOnContactRound freezes on contact.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -13,10 +16,10 @@ public static class LevelScene
     // distance (4.5), as a round's pushed object starts away from its target.
     public static readonly Vector3 PushedOffset = new Vector3(0f, 0f, -6f);
 
-    public static void Register(LevelNames level, int rounds = 10)
+    public static void Register(LevelNames level, int rounds = 10, int freezeOnContactRound = 0)
     {
         SceneManager.RegisterScene(level + "Lighting", () => new GameObject("Directional Light"));
-        SceneManager.RegisterScene(level + "Content", () => BuildContent(level, rounds));
+        SceneManager.RegisterScene(level + "Content", () => BuildContent(level, rounds, freezeOnContactRound));
     }
 
     // The round kind of each level; Stonehenge has none of its own in the scripts, so it keeps the base one.
@@ -33,7 +36,7 @@ public static class LevelScene
         }
     }
 
-    static void BuildContent(LevelNames level, int rounds)
+    static void BuildContent(LevelNames level, int rounds, int freezeOnContactRound)
     {
         GameObject root = new GameObject(level + "Level");
         LevelDefinition def = Add<LevelDefinition>(root);
@@ -64,7 +67,7 @@ public static class LevelScene
 
         Type roundType = RoundType(level);
         for (int i = 1; i <= rounds; i++)
-            def.rounds.Add(Round(root.transform, roundType, level, i));
+            def.rounds.Add(Round(root.transform, roundType, level, i, i == freezeOnContactRound));
 
         GameObject cameraGO = new GameObject("GameCamera");
         GameCamera gameCamera = cameraGO.AddComponent<GameCamera>();
@@ -72,7 +75,7 @@ public static class LevelScene
         gameCamera.fogScript = cameraGO.AddComponent<Kino.Fog>();
     }
 
-    static RoundInstance Round(Transform parent, Type type, LevelNames level, int number)
+    static RoundInstance Round(Transform parent, Type type, LevelNames level, int number, bool freezeOnContact)
     {
         GameObject go = Obj("Round" + number, parent, new Vector3(0f, 0f, 30f * number));
         Transform target = Obj("Target", go.transform, Vector3.zero).transform;
@@ -81,21 +84,26 @@ public static class LevelScene
         Pushed pushed = (Pushed)Add(pushedGO, level == LevelNames.Bayon ? typeof(BayonPushed) : level == LevelNames.Colosseum ? typeof(ColosseumPushed) : typeof(Pushed));
         pushed.myRigidBody = pushedGO.AddComponent<Rigidbody>();
         pushed.collisionSounds = new[] { SoundEnum.StoneHit0, SoundEnum.StoneHit1 };
-        HumanoidPusher pusher = Humanoid<HumanoidPusher>(go.transform, "Pusher", new Vector3(0f, 0f, -8f));
-        pusher.isLeft = true;
-        pusher.twoPlayerInstructions.AddRange(new[] { CoopBehaviour.AssignLeftPlayer1, CoopBehaviour.DuplicateLeftPlayer2 });
-        pusher.threePlayerInstructions.AddRange(new[] { CoopBehaviour.AssignLeftPlayer1, CoopBehaviour.DuplicateLeftPlayer2, CoopBehaviour.DuplicateLeftPlayer3 });
-        pusher.fourPlayerInstructions.AddRange(new[] { CoopBehaviour.AssignLeftPlayer1, CoopBehaviour.DuplicateLeftPlayer2, CoopBehaviour.DuplicateLeftPlayer3, CoopBehaviour.DuplicateLeftPlayer4 });
+        pushed.freezeOnContact = freezeOnContact;
+        Obj("Ground", go.transform, new Vector3(0f, -1f, 0f)).tag = "Terrain";
 
         RoundInstance round = (RoundInstance)Add(go, type);
         round.activePushedObject = pushed;
         round.targetPosition = target;
         round.targetGraphicObject = Obj("TargetGraphic", target, Vector3.zero);
         round.cameraInitialPosition = Obj("CameraStart", go.transform, new Vector3(0f, 10f, -15f)).transform;
-        round.inputComponents.Add(pusher);
-        round.activePusherObjects.Add(pusher);
-        round.otherTrackedObjects.Add(pusher.transform);
-        round.freezeTheseToo.Add(pusher.myRigidBody);
+        foreach (bool left in new[] { true, false })
+        {
+            HumanoidPusher pusher = Humanoid<HumanoidPusher>(go.transform, left ? "PusherLeft" : "PusherRight", new Vector3(left ? -1f : 1f, 0f, -8f));
+            pusher.isLeft = left;
+            pusher.twoPlayerInstructions.Add(left ? CoopBehaviour.AssignLeftPlayer1 : CoopBehaviour.AssignLeftPlayer2);
+            pusher.threePlayerInstructions.AddRange(left ? new[] { CoopBehaviour.AssignLeftPlayer1, CoopBehaviour.DuplicateLeftPlayer2, CoopBehaviour.DuplicateLeftPlayer3 } : new[] { CoopBehaviour.Destroy });
+            pusher.fourPlayerInstructions.AddRange(left ? new[] { CoopBehaviour.AssignLeftPlayer1, CoopBehaviour.DuplicateLeftPlayer3 } : new[] { CoopBehaviour.AssignLeftPlayer2, CoopBehaviour.DuplicateLeftPlayer4 });
+            round.inputComponents.Add(pusher);
+            round.activePusherObjects.Add(pusher);
+            round.otherTrackedObjects.Add(pusher.transform);
+            round.freezeTheseToo.Add(pusher.myRigidBody);
+        }
         if (round is RoundInstanceBayon)
         {
             ((RoundInstanceBayon)round).targetPushedComparer = target;
