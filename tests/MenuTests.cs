@@ -268,19 +268,10 @@ public class MenuTests
         Assert.Empty(game.Problems);
     }
 
-    // The stand-in's display and quality state outlives a test: start from its defaults, leave them after.
-    static void DefaultDisplay()
-    {
-        Screen.SetResolution(1920, 1080, true);
-        QualitySettings.SetQualityLevel(QualitySettings.names.Length - 1);
-        QualitySettings.shadowProjection = ShadowProjection.StableFit;
-    }
-
     // Job 8
     [Fact]
     public void OptionsSetVolumesAtOnceDisplayOnApplyAndSaveOnBack()
     {
-        DefaultDisplay();
         Resolution screen = Screen.currentResolution;
         using var first = new Game();
         Open(3, "options");
@@ -316,14 +307,12 @@ public class MenuTests
         Assert.Equal(master, Mixer("MasterVolume"));
         Assert.Equal(0.6f, OptionsModel.instance.musicVolume, 3);
         Assert.False(OptionsModel.instance.fullScreenMode);
-        DefaultDisplay();
     }
 
     // Job 9
     [Fact]
     public void AdvancedOptionsApplyStagedSettingsToggleOthersAtOnceAndSave()
     {
-        DefaultDisplay();
         using var first = new Game();
         Open(3, "options");
         Keys(KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.Return);
@@ -351,7 +340,6 @@ public class MenuTests
 
         using var game = new Game(first.SavePath);
         Assert.Equal((62f, false, true), (OptionsModel.instance.fovSetting, OptionsModel.instance.drawTerrainDetails, OptionsModel.instance.customQuality));
-        DefaultDisplay();
     }
 
     // Job 10

@@ -51,6 +51,9 @@ namespace UnityEngine
             s_pending = null;
             SceneManager.ResetScenes();
             Time.Reset(); Input.Reset(); Random.Reset();
+            Screen.SetResolution(1920, 1080, true); // a new run starts on the default display and quality
+            QualitySettings.SetQualityLevel(QualitySettings.names.Length - 1);
+            QualitySettings.shadowProjection = ShadowProjection.StableFit;
             Cursor.visible = true;
             quitRequested = false;
         }
