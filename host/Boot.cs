@@ -41,6 +41,7 @@ public static class Boot
         audio.musicPlayer.transform.SetParent(audio.transform);
         audio.musicPlayer.musicSource = audio.musicPlayer.gameObject.AddComponent<AudioSource>();
         audio.musicPlayer.musicSource.outputAudioMixerGroup = audio.audioGroupPairs[(int)AudioGroupEnum.Music].mixerGroup;
+        audio.musicPlayer.menuTrack = Resources.Load<AudioClip>("Audio/Music/Menu");
 
         Create<OptionsModel>("OptionsModel");
         Create<SaveModel>("SaveModel");

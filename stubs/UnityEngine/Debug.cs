@@ -41,6 +41,7 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static string persistentDataPath { get; set; } = System.IO.Path.Combine(AppContext.BaseDirectory, "PersistentData");
         public static void Quit() => PlayerLoop.quitRequested = true;
-        public static void CaptureScreenshot(string filename) { } // nothing is drawn, so there is no picture to write
+        // Nothing is drawn, so the picture is an empty file; a relative name goes under persistentDataPath.
+        public static void CaptureScreenshot(string filename) => System.IO.File.WriteAllBytes(System.IO.Path.Combine(persistentDataPath, filename), new byte[0]);
     }
 }
