@@ -22,7 +22,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => s_now.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_now.Contains(key) && !s_prev.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !s_now.Contains(key) && s_prev.Contains(key);
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
         public static float GetAxis(string axisName) => s_axes.TryGetValue(axisName, out var v) ? v : 0f;

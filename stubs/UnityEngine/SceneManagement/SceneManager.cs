@@ -44,7 +44,6 @@ namespace UnityEngine.SceneManagement
         internal static IEnumerable<GameObject> Roots(SceneData d) =>
             PlayerLoop.LiveGameObjects().Where(g => g.m_scene == d && g.transform.parent == null);
 
-        public static Scene GetActiveScene() => new Scene(ActiveData());
         public static Scene GetSceneByName(string name) => new Scene(s_loaded.LastOrDefault(s => s.name == name));
         public static bool SetActiveScene(Scene scene)
         {
