@@ -8,15 +8,9 @@ public class CameraAudioTests
 {
     static AudioController Audio => AudioController.instance;
 
-    static float Mixer(string name)
-    {
-        Assert.True(Audio.masterMixer.GetFloat(name, out float value), name + " not set");
-        return value;
-    }
-
     static AudioSource[] Playing() => Object.FindObjectsOfType<AudioSource>().Where(s => s.gameObject.name.StartsWith("Temp Audio")).ToArray();
 
-    internal static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 0.001f, "expected " + expected + ", got " + actual);
+    static void Near(Vector3 expected, Vector3 actual) => Game.Near(expected, actual, 0.001f);
 
     internal static GameCamera NewCamera(Vector3 position, float yaw)
     {
@@ -62,7 +56,7 @@ public class CameraAudioTests
         OptionsModel.instance.SetSFXVolume(volume);
         OptionsModel.instance.SetMusicVolume(volume);
         foreach (string name in new[] { "MasterVolume", "SoundEffectsVolume", "MusicVolume" })
-            Assert.Equal(db, Mixer(name), 0.01f);
+            Assert.Equal(db, Game.Mixer(name), 0.01f);
     }
 
     [Theory]
@@ -79,7 +73,7 @@ public class CameraAudioTests
         MultiplayerController.instance.SetCooperativeMode(coop);
         Audio.masterMixer.SetFloat("SFXMasterVolume", 7f);
         Audio.AdjsutVolumeForMultiplayer();
-        Assert.Equal(db, Mixer("SFXMasterVolume"));
+        Assert.Equal(db, Game.Mixer("SFXMasterVolume"));
     }
 
     [Fact]
@@ -88,16 +82,16 @@ public class CameraAudioTests
         using var game = new Game();
         Audio.ToggleMusicSFXDuck(true);
         PlayerLoop.RunFrames(3);
-        Assert.InRange(Mixer("DuckThreshold"), -29f, -1f);
-        Assert.InRange(Mixer("DuckSend"), -79f, -1f);
+        Assert.InRange(Game.Mixer("DuckThreshold"), -29f, -1f);
+        Assert.InRange(Game.Mixer("DuckSend"), -79f, -1f);
         PlayerLoop.RunFrames(5);
-        Assert.Equal((-30f, 0f), (Mixer("DuckThreshold"), Mixer("DuckSend")));
+        Assert.Equal((-30f, 0f), (Game.Mixer("DuckThreshold"), Game.Mixer("DuckSend")));
         Audio.ToggleMusicSFXDuck(false);
         PlayerLoop.RunFrames(15);
-        Assert.InRange(Mixer("DuckSend"), -79f, -1f);
-        Assert.InRange(Mixer("DuckThreshold"), -29f, -1f);
+        Assert.InRange(Game.Mixer("DuckSend"), -79f, -1f);
+        Assert.InRange(Game.Mixer("DuckThreshold"), -29f, -1f);
         PlayerLoop.RunFrames(20);
-        Assert.Equal((0f, -80f), (Mixer("DuckThreshold"), Mixer("DuckSend")));
+        Assert.Equal((0f, -80f), (Game.Mixer("DuckThreshold"), Game.Mixer("DuckSend")));
     }
 
     [Fact]

@@ -72,6 +72,16 @@ public sealed class Game : IDisposable
         Assert.True(condition(), "never reached: " + what);
     }
 
+    /// <summary>An exposed parameter of the game's mixer, in dB.</summary>
+    public static float Mixer(string name)
+    {
+        Assert.True(AudioController.instance.masterMixer.GetFloat(name, out float db), name + " not set");
+        return db;
+    }
+
+    public static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f)
+        => Assert.True((expected - actual).magnitude < tolerance, $"expected {expected}, got {actual}");
+
     /// <summary>The front-most menu on screen, as the host prints it.</summary>
     public static Menu Front => Program.FrontMenu();
 

@@ -88,15 +88,9 @@ public static class Mech
     public static void Hit(Component receiver, GameObject other, Vector3 relativeVelocity = default(Vector3))
         => receiver.SendMessage("OnCollisionEnter", new Collision(other, relativeVelocity));
 
-    public static void Hold(KeyCode key, int frames)
-    {
-        Input.SetKey(key, true);
-        PlayerLoop.RunFrames(frames);
-        Input.SetKey(key, false);
-    }
+    public static void Hold(KeyCode key, int frames) => Game.Press(key, frames, 0);
 
-    public static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f)
-        => Xunit.Assert.True((expected - actual).magnitude < tolerance, $"expected {expected}, got {actual}");
+    public static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f) => Game.Near(expected, actual, tolerance);
 
     // Enters LevelScene's Aqueduct (three rounds), presses the ready-up keys and Return; returns in round 1.
     public static RoundInstance Match(params KeyCode[] readyKeys)

@@ -36,7 +36,6 @@ public class MenuTests
 
     static int Clicks() => Object.FindObjectsOfType<AudioSource>().Count(s => s.isPlaying && s.clip != null && s.clip.name.EndsWith(nameof(SoundEnum.MenuSelectionClickSmall)));
 
-    static float Mixer(string name) { AudioController.instance.masterMixer.GetFloat(name, out float db); return db; }
 
     // Job 1
     [Fact]
@@ -279,13 +278,13 @@ public class MenuTests
         Assert.Equal(("Master", " 70"), (Game.Selected, o.masterVolumeSliderPairText.text));
         Game.Press(KeyCode.RightArrow);
         Assert.Equal(" 80", o.masterVolumeSliderPairText.text);
-        Assert.True(Mixer("MasterVolume") > 0f);
+        Assert.True(Game.Mixer("MasterVolume") > 0f);
         Keys(KeyCode.DownArrow, KeyCode.LeftArrow);
         Assert.Equal(" 60", o.sfxVolumeSliderPairText.text);
-        Assert.InRange(Mixer("SoundEffectsVolume"), -79f, -0.1f);
+        Assert.InRange(Game.Mixer("SoundEffectsVolume"), -79f, -0.1f);
         Keys(KeyCode.DownArrow, KeyCode.LeftArrow);
         Assert.Equal(" 60", o.musicVolumeSliderPairText.text);
-        Assert.InRange(Mixer("MusicVolume"), -79f, -0.1f);
+        Assert.InRange(Game.Mixer("MusicVolume"), -79f, -0.1f);
 
         string shown = o.resolutionButtonText.text, quality = o.qualityButtonText.text;
         Keys(KeyCode.DownArrow, KeyCode.RightArrow, KeyCode.Return, KeyCode.DownArrow, KeyCode.Return, KeyCode.DownArrow, KeyCode.RightArrow, KeyCode.Return);
@@ -300,11 +299,11 @@ public class MenuTests
         Assert.False(Screen.fullScreen);
         Assert.Equal(o.qualityButtonText.text, QualitySettings.names[QualitySettings.GetQualityLevel()]);
         Back("main");
-        float master = Mixer("MasterVolume");
+        float master = Game.Mixer("MasterVolume");
         Assert.Empty(first.Problems);
 
         using var game = new Game(first.SavePath);
-        Assert.Equal(master, Mixer("MasterVolume"));
+        Assert.Equal(master, Game.Mixer("MasterVolume"));
         Assert.Equal(0.6f, OptionsModel.instance.musicVolume, 3);
         Assert.False(OptionsModel.instance.fullScreenMode);
     }

@@ -146,15 +146,15 @@ public class ScoringTests
         pullMan.position = new Vector3(0f, 0f, -2f);
         PlayerLoop.RunFrame();
         Rigidbody pushed = round.activePushedObject.myRigidBody;
-        CameraAudioTests.Near(new Vector3(0f, 0f, -2f), pushed.transform.position);
+        Game.Near(new Vector3(0f, 0f, -2f), pushed.transform.position, 0.001f);
         Assert.Equal("10", round.countdownSign.text);
         Game.RunUntil(() => round.countdownSign.text == "9", "9");
         Assert.InRange(Time.time - start, 3f, 3.2f);
         Game.RunUntil(() => round.countdownSign.text == "0", "launch", 600);
         Assert.InRange(Time.time - start, 12.5f, 12.7f);
         Game.RunUntil(() => pushed.velocity != Vector3.zero, "launched", 20);
-        CameraAudioTests.Near(new Vector3(0f, 0f, 16f), pushed.velocity);
-        CameraAudioTests.Near(middle.position, round.slingShotGO.transform.position);
+        Game.Near(new Vector3(0f, 0f, 16f), pushed.velocity, 0.001f);
+        Game.Near(middle.position, round.slingShotGO.transform.position, 0.001f);
         Assert.True(round.pullManRenderer == null);
         Assert.Empty(game.Problems);
     }
@@ -182,7 +182,7 @@ public class ScoringTests
         round.ScoreRound();
         Vector3 stopped = round.raft.transform.position;
         PlayerLoop.RunFrames(120);
-        CameraAudioTests.Near(stopped, round.raft.transform.position);
+        Game.Near(stopped, round.raft.transform.position, 0.001f);
         Assert.Empty(Playing("WaterLoop2"));
         Assert.Empty(game.Problems);
     }
