@@ -157,6 +157,9 @@ public class GameController : Singleton<GameController>
             yield return null;
         }
 
+        // The main menu frees the devices that played, once nothing of the level asks for them.
+        if (next == FullScreenMenus.main) Singleton<ControllerInputManager>.instance.ClearControllerPairs();
+
         Singleton<MenuSystem>.instance.SwitchToMenu(next);
     }
 

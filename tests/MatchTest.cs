@@ -49,7 +49,7 @@ public static class Match
     // first level (Stonehenge) -> Play.
     public static void JoinByMenus(bool coop, params string[] names)
     {
-        Game.Press(KeyCode.Return, after: 30);
+        if (Game.Front is MainMenuBaseScript) Game.Press(KeyCode.Return, after: 30);
         Game.Press(KeyCode.DownArrow);
         if (coop) Game.Press(KeyCode.DownArrow);
         Game.Press(KeyCode.Return, after: 30);
@@ -393,12 +393,13 @@ public class MatchTest
         Assert.Empty(game.Problems);
     }
 
-    // Job 20: after the game: Retry (tie winner crowned), Player set-up and Level select keep the players, Main menu clears them.
+    // Job 20: after the game: Retry (tie winner crowned), Player set-up and Level select keep the players, Main menu clears them
+    // and frees their devices to join again.
     [Theory]
     [InlineData("AB", 0, null)]
     [InlineData("AB", 1, "multiplayerSetupPrefab")]
     [InlineData("", 1, "levelSelectPrefab")]
-    [InlineData("", 2, "mainPrefab")]
+    [InlineData("AB", 3, "mainPrefab")]
     public void AfterTheGameRetryOrLeave(string names, int downs, string menu)
     {
         using var game = new Game();
@@ -419,6 +420,11 @@ public class MatchTest
             Assert.Equal(menu + "(Clone)", Game.Front.name);
             Assert.Empty(Match.Find<LevelDefinition>());
             Assert.Equal(menu == "mainPrefab" ? 0 : System.Math.Max(names.Length, 1), Match.Players.GetRegisteredPlayerCount());
+            if (menu == "mainPrefab")
+            {
+                Match.JoinByMenus(false, "C", "D");
+                Assert.Equal(new[] { "C", "D" }, Match.ReadyUps().Select(m => m.playerNameText.text));
+            }
         }
         Assert.Empty(game.Problems);
     }
