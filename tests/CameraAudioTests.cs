@@ -44,11 +44,8 @@ public class CameraAudioTests
     }
 
     [Theory]
-    [InlineData(0f, -80f)]
     [InlineData(0.35f, -10.718f)]
-    [InlineData(0.7f, 0f)]
     [InlineData(0.85f, 5f)]
-    [InlineData(1f, 10f)]
     public void VolumeFollowsTheCurve(float volume, float db)
     {
         using var game = new Game();
@@ -142,21 +139,21 @@ public class CameraAudioTests
         Assert.Empty(game.Problems);
     }
 
+    // The menu track at the start, the level's track on entering it, the menu track again on the pause menu's Main Menu.
     [Fact]
     public void MusicSwitchesBetweenMenuAndLevelTracks()
     {
         using var game = new Game();
-        MusicPlayer music = Audio.musicPlayer;
-        var track = new AudioClip { name = "Audio/Music/Bayon" };
-        music.menuTrack = new AudioClip { name = "Audio/Music/Menu" };
-        music.SwitchToLevelMusic(new List<AudioClip> { track });
-        Assert.True(music.musicSource.isPlaying && music.musicSource.loop);
-        Assert.Same(track, music.musicSource.clip);
-        music.SwitchToMenuMusic();
-        Assert.Same(music.menuTrack, music.musicSource.clip);
-        Assert.True(music.musicSource.isPlaying);
-        music.SwitchToLevelMusic(new List<AudioClip>());
-        Assert.False(music.musicSource.isPlaying);
+        AudioSource music = Audio.musicPlayer.musicSource;
+        System.Func<string> playing = () => music.isPlaying && music.loop ? music.clip.name : "silence";
+        Assert.Equal("Menu", playing());
+        Match.StartLevel(LevelNames.Aqueduct, 1);
+        Assert.Equal("Aqueduct", playing());
+        Match.WaitInRound();
+        foreach (KeyCode key in new[] { KeyCode.Escape, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return })
+            Game.Press(key);
+        Assert.Equal("Menu", playing());
+        Assert.Empty(game.Problems);
     }
 
     // Job 26

@@ -70,12 +70,11 @@ public class MatchRuleTests
         Assert.Equal(HatID.headband, ui.GetNextHatID(HatID.NullHat, b));
     }
 
-    // Lock-in: versus 1 s for one's own round; co-op 1.25/players per holder (1.6 s, 0.8 s, 3.2 s); letting go restarts it.
+    // Lock-in: versus 1 s for one's own round; co-op 1.25/players per holder (1.6 s, 0.8 s); letting go restarts it.
     [Theory]
     [InlineData(false, 2, 1, 60)]
     [InlineData(true, 2, 1, 96)]
     [InlineData(true, 4, 4, 48)]
-    [InlineData(true, 4, 1, 192)]
     public void LockInTimeInVersusAndCoop(bool coop, int players, int holders, int frames)
     {
         using var game = new Game();

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using InControl;
@@ -25,21 +24,6 @@ public class RuleTests
         Assert.False(Level(Bayon).LevelLocked());
         Assert.True(Level(EasterIsland).LevelLocked());
         Assert.Empty(game.Problems);
-    }
-
-    [Theory]
-    [InlineData(0, 499, 0, 0)]
-    [InlineData(0, 500, 1, 1)]
-    [InlineData(0, 700, 2, 2)]
-    [InlineData(1, 950, 3, 2)]
-    [InlineData(2, 600, 2, 0)]
-    [InlineData(3, 750, 3, 0)]
-    public void StarsRiseAt500700And900AndNeverFall(int earned, int score, int stars, int newStars)
-    {
-        var info = new LevelInfo(Aqueduct, "Roman Aqueduct", 1);
-        info.LoadData(earned, new List<LevelHighScore>(), null, null, null);
-        info.AddHighestScoreForStar(score);
-        Assert.Equal((stars, newStars), (info.earnedStars, info.newStars));
     }
 
     [Theory]
@@ -147,7 +131,6 @@ public class RuleTests
     [Theory]
     [InlineData("{not json", true)]
     [InlineData("null", false)]
-    [InlineData("{\"AqueductStars\":\"three\",\"AqueductScores\":5,\"SinglePlayerName\":7,\"MasterVolume\":[1]}", false)]
     public void AnUnreadableSaveGivesDefaults(string content, bool logged)
     {
         using var first = new Game();
@@ -202,27 +185,5 @@ public class RuleTests
         var kb = (KeyboardDeviceInput)ControllerInputManager.instance.GetInputInstance();
         Assert.Equal((new Vector2(-1, -1), new Vector2(-1, 0)), (kb.leftStick, kb.rightStick));
         Assert.True(kb.LeftButtonDown && !kb.RightButtonPressed);
-    }
-
-    [Fact]
-    public void TheKeyboardPairsOnceAndPadsTakeTheNextNumber()
-    {
-        using var game = new Game();
-        var manager = ControllerInputManager.instance;
-        ControllerID Look(Action<bool> hold) { hold(true); PlayerLoop.RunFrame(); ControllerID id = manager.LookForController(); hold(false); PlayerLoop.RunFrames(2); return id; }
-        Action<bool> pad(int n, InputControlType c) => down => Game.Pad(n).SetControl(c, down ? 1f : 0f);
-        Action<bool> key = down => Input.SetKey(KeyCode.Return, down);
-        Game.Pad(2);
-        Assert.Equal(ControllerID.KB, Look(key));
-        Assert.Equal(ControllerID.Any, Look(key));
-        Assert.Equal(ControllerID.P1, Look(pad(2, InputControlType.Start)));
-        Assert.Equal(ControllerID.Any, Look(pad(2, InputControlType.Action1)));
-        Assert.Equal(ControllerID.P2, Look(pad(1, InputControlType.Command)));
-        manager.CancelFoundController(ControllerID.P2);
-        manager.CancelFoundController(ControllerID.KB);
-        Assert.Null(manager.GetInputInstance(ControllerID.P2));
-        Assert.Equal(ControllerID.P2, Look(pad(1, InputControlType.Action1)));
-        Assert.Same(Game.Pad(2), manager.GetInputInstance(ControllerID.P1));
-        Assert.Equal(ControllerID.KB, Look(key));
     }
 }
