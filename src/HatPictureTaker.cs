@@ -35,6 +35,8 @@ public class HatPictureTaker : MonoBehaviour
 		// hat from the previous press.
 		yield return null;
 		Application.CaptureScreenshot(this.hats[this.listPos - 1].ToString() + ".png");
+		// The last hat's picture is taken; there is no next hat to load.
+		if(this.listPos == this.hats.Count) yield break;
 		HatID hat = this.hats[this.listPos];
 		this.listPos ++;
 		yield return null;

@@ -117,7 +117,7 @@ public static class LevelScene
         return round;
     }
 
-    // A LittleMan character: the body, and the model with its animator script, mesh, head and hat.
+    // A LittleLady character: the body, and the model with its animator script, mesh, head and hat.
     static T Humanoid<T>(Transform parent, string name, Vector3 position) where T : HumanoidPusher
     {
         GameObject go = Obj(name, parent, position);
@@ -134,7 +134,7 @@ public static class LevelScene
         T pusher = Add<T>(go);
         pusher.myRigidBody = go.AddComponent<Rigidbody>();
         pusher.animator = anim;
-        pusher.myHumanoid = Humanoids.LittleMan;
+        pusher.myHumanoid = Humanoids.LittleLady;
         pusher.collisionSounds = anim.characterSounds.ToArray();
         return pusher;
     }

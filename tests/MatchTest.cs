@@ -203,7 +203,7 @@ public class MatchTest
         Assert.Empty(game.Problems);
     }
 
-    static string Look(HumanoidPusher h) => h.animator.hat.name.Replace("MF_character_man02_prop_", "").Replace("(Clone)", "")
+    static string Look(HumanoidPusher h) => h.animator.hat.name.Replace("MF_character_woman01_prop_", "").Replace("(Clone)", "")
         + " " + h.animator.characterMesh.material.GetTexture("_DetailAlbedoMap").name;
 
     // Job 15: ready-up on keyboard and pad: hats skip locked ones, colours skip taken ones, the characters follow; Ready.

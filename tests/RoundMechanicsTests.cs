@@ -17,11 +17,11 @@ public class RoundMechanicsTests
         Assert.NotEqual(HatID.NullHat, hat);
         Assert.NotEqual(TeamColor.White, chosen.teamColor);
         HumanoidPusher first = round.Pusher(), second = Round(1).Pusher();
-        Assert.Equal("MF_character_man02_prop_" + hat + "(Clone)", first.animator.hat.name);
-        Assert.Equal("MF_character_man02_prop_NullHat(Clone)", second.animator.hat.name);
+        Assert.Equal("MF_character_woman01_prop_" + hat + "(Clone)", first.animator.hat.name);
+        Assert.Equal("MF_character_woman01_prop_NullHat(Clone)", second.animator.hat.name);
         Material clothes = first.animator.characterMesh.material;
         Assert.Equal(chosen.teamColor.ToString(), clothes.GetTexture("_DetailAlbedoMap").name);
-        Assert.Equal("LittleMan_" + first.mySkinTone, clothes.GetTexture("_MainTex").name);
+        Assert.Equal("LittleLady_" + first.mySkinTone, clothes.GetTexture("_MainTex").name);
         Assert.Empty(game.Problems);
     }
 

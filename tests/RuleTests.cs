@@ -60,12 +60,13 @@ public class RuleTests
         taker.testHat = new GameObject("Head").transform;
         taker.hatPo = new GameObject("HatPo");
         PlayerLoop.RunFrame();
-        for (int i = 0; i < 3; i++)
+        HatID[] all = (HatID[])Enum.GetValues(typeof(HatID));
+        for (int i = 0; i <= all.Length; i++)
             Game.Press(KeyCode.P);
-        Assert.Equal(new[] { "NullHat.png", "crown.png", "headband.png" },
+        Assert.Equal(all.Select(h => h + ".png").OrderBy(n => n, StringComparer.Ordinal),
             Directory.GetFiles(game.SavePath, "*.png").Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
         Transform hat = Assert.Single(taker.testHat.GetComponentsInChildren<Hat>()).transform;
-        Assert.EndsWith("_headbandGolden(Clone)", hat.name);
+        Assert.EndsWith("_" + all[all.Length - 1] + "(Clone)", hat.name);
         Assert.False(taker.hatPo.activeSelf);
         Assert.Empty(game.Problems);
     }
