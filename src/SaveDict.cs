@@ -17,31 +17,20 @@ public class SaveDict
     }
 
     /// <summary>
-    /// A missing key, or a saved value that does not fit T, gives defaultValue.
+    /// A missing key gives defaultValue.
     /// </summary>
     public T GetValueOrDefault<T>(string key, T defaultValue)
     {
         object value;
-        if (!values.TryGetValue(key, out value) || value == null)
+        if (!values.TryGetValue(key, out value))
         {
             return defaultValue;
         }
-        if (value is T)
-        {
-            return (T)value;
-        }
         if (value is JsonElement)
         {
-            try
-            {
-                T result = ((JsonElement)value).Deserialize<T>(jsonOptions);
-                return result == null ? defaultValue : result;
-            }
-            catch (JsonException)
-            {
-            }
+            return ((JsonElement)value).Deserialize<T>(jsonOptions);
         }
-        return defaultValue;
+        return (T)value;
     }
 
     public string ToJson()
