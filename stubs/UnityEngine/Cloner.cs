@@ -16,7 +16,7 @@ namespace UnityEngine
 
         internal static Object Clone(Object original, Transform parent, bool placed, Vector3 position, Quaternion rotation)
         {
-            if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (Object.IsNull(original)) throw new ArgumentException("Instantiate needs an object to copy, and got none.");
             var go = original as GameObject ?? (original as Component)?.gameObject;
             if (go == null)
             {

@@ -46,7 +46,7 @@ namespace UnityEngine
             if (routine == null) throw new NullReferenceException("routine is null");
             if (Object.IsNull(owner) || !owner.gameObject.activeInHierarchy)
             {
-                Debug.LogError($"Coroutine couldn't be started because the the game object '{owner?.name}' is inactive!");
+                Debug.LogError($"No coroutine can start on '{owner?.name}': its object is not active.");
                 return null;
             }
             var c = new Coroutine { m_owner = owner, m_root = routine, m_method = method };

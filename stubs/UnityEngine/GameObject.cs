@@ -42,7 +42,7 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
-            if (m_destroyed) throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
+            if (m_destroyed) throw new MissingReferenceException($"GameObject '{name}' is destroyed; no component can be added to it.");
             if (type == typeof(Transform)) return m_transform;
             if (typeof(RectTransform).IsAssignableFrom(type))
             {
@@ -87,7 +87,7 @@ namespace UnityEngine
             bool received = false;
             foreach (var mb in m_components.OfType<MonoBehaviour>().ToArray())
                 if (!mb.m_destroyed) received |= PlayerLoop.SendTo(mb, methodName, value);
-            if (!received) Debug.LogError($"SendMessage {methodName} has no receiver!");
+            if (!received) Debug.LogError($"No script on '{name}' has a method '{methodName}' for SendMessage.");
         }
     }
 

@@ -16,7 +16,7 @@ namespace UnityEngine
             var m = PlayerLoop.FindMethod(GetType(), methodName, value == null ? 0 : 1);
             if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
             {
-                Debug.LogError($"Coroutine '{methodName}' couldn't be started!");
+                Debug.LogError($"{GetType().Name} has no coroutine method '{methodName}' to start.");
                 return null;
             }
             IEnumerator e;

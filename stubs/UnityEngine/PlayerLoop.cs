@@ -173,7 +173,7 @@ namespace UnityEngine
             switch (obj)
             {
                 case Transform t:
-                    Debug.LogError($"Can't destroy Transform component of '{t.name}'. If you want to destroy the game object, please call 'Destroy' on the game object instead.");
+                    Debug.LogError($"The Transform of '{t.name}' goes only with its GameObject; destroy that instead.");
                     return;
                 case GameObject go:
                     var all = Subtree(go);

@@ -9,12 +9,12 @@ namespace UnityEngine.EventSystems
         static readonly List<EventSystem> s_Systems = new List<EventSystem>();
 
         [SerializeField] GameObject m_FirstSelected;
-        [SerializeField] bool m_sendNavigationEvents = true;
+        [SerializeField] bool m_navigate = true;
         [SerializeField] int m_DragThreshold = 5;
         [NonSerialized] GameObject m_CurrentSelected;
         [NonSerialized] BaseInputModule m_CurrentInputModule;
-        [NonSerialized] bool m_SelectionGuard;
-        [NonSerialized] BaseEventData m_DummyData;
+        [NonSerialized] bool m_selecting;
+        [NonSerialized] BaseEventData m_selectData;
 
         public static EventSystem current
         {
@@ -23,37 +23,37 @@ namespace UnityEngine.EventSystems
         }
 
         public GameObject firstSelectedGameObject { get { return m_FirstSelected; } set { m_FirstSelected = value; } }
-        public bool sendNavigationEvents { get { return m_sendNavigationEvents; } set { m_sendNavigationEvents = value; } }
+        public bool sendNavigationEvents { get { return m_navigate; } set { m_navigate = value; } }
         public int pixelDragThreshold { get { return m_DragThreshold; } set { m_DragThreshold = value; } }
         public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
         public BaseInputModule currentInputModule { get { return m_CurrentInputModule; } }
-        public bool alreadySelecting { get { return m_SelectionGuard; } }
+        public bool alreadySelecting { get { return m_selecting; } }
 
         // The old selection gets OnDeselect, then the new one OnSelect. Selecting from inside a
         // select/deselect handler is refused with an error, as in Unity.
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
         {
-            if (m_SelectionGuard)
+            if (m_selecting)
             {
-                Debug.LogError("Attempting to select " + selected + " while already selecting an object.");
+                Debug.LogError("Cannot select " + selected + ": another selection change is still under way.");
                 return;
             }
             if (selected == m_CurrentSelected) return;
-            m_SelectionGuard = true;
+            m_selecting = true;
             try
             {
                 ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.deselectHandler);
                 m_CurrentSelected = selected;
                 ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.selectHandler);
             }
-            finally { m_SelectionGuard = false; }
+            finally { m_selecting = false; }
         }
 
         public void SetSelectedGameObject(GameObject selected)
         {
-            if (m_DummyData == null) m_DummyData = new BaseEventData(this);
-            m_DummyData.Reset();
-            SetSelectedGameObject(selected, m_DummyData);
+            if (m_selectData == null) m_selectData = new BaseEventData(this);
+            m_selectData.Reset();
+            SetSelectedGameObject(selected, m_selectData);
         }
 
         protected override void OnEnable() { base.OnEnable(); s_Systems.Add(this); }

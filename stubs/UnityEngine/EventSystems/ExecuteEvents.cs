@@ -11,7 +11,7 @@ namespace UnityEngine.EventSystems
         public static T ValidateEventData<T>(BaseEventData data) where T : class
         {
             var result = data as T;
-            if (result == null) throw new ArgumentException("Invalid type: " + (data == null ? "null" : data.GetType().Name) + " passed to event expecting " + typeof(T).Name);
+            if (result == null) throw new ArgumentException("A handler of " + typeof(T).Name + " was sent " + (data == null ? "no event data" : data.GetType().Name) + ".");
             return result;
         }
 

@@ -6,9 +6,7 @@ namespace UnityEngine.EventSystems
 {
     public abstract class PointerInputModule : BaseInputModule
     {
-        public const int kMouseLeftId = -1;
-        public const int kMouseRightId = -2;
-        public const int kMouseMiddleId = -3;
+        const int LeftPointer = -1, RightPointer = -2, MiddlePointer = -3;
 
         [System.NonSerialized] protected Dictionary<int, PointerEventData> m_PointerData = new Dictionary<int, PointerEventData>();
         [System.NonSerialized] readonly MouseState m_MouseState = new MouseState();
@@ -29,13 +27,13 @@ namespace UnityEngine.EventSystems
 
         protected class MouseState
         {
-            readonly List<ButtonState> m_TrackedButtons = new List<ButtonState>();
+            readonly List<ButtonState> m_buttons = new List<ButtonState>();
 
             public ButtonState GetButtonState(PointerEventData.InputButton button)
             {
-                foreach (var s in m_TrackedButtons) if (s.button == button) return s;
+                foreach (var s in m_buttons) if (s.button == button) return s;
                 var state = new ButtonState { button = button };
-                m_TrackedButtons.Add(state);
+                m_buttons.Add(state);
                 return state;
             }
 
@@ -70,7 +68,7 @@ namespace UnityEngine.EventSystems
         protected virtual MouseState GetMousePointerEventData(int id)
         {
             PointerEventData left;
-            bool created = GetPointerData(kMouseLeftId, out left, true);
+            bool created = GetPointerData(LeftPointer, out left, true);
             left.Reset();
             Vector3 mouse = Input.mousePosition;
             var pos = new Vector2(mouse.x, mouse.y);
@@ -82,10 +80,10 @@ namespace UnityEngine.EventSystems
             left.pointerCurrentRaycast = new RaycastResult { gameObject = GraphicRaycaster.RaycastAll(pos) };
 
             PointerEventData right, middle;
-            GetPointerData(kMouseRightId, out right, true);
+            GetPointerData(RightPointer, out right, true);
             CopyFromTo(left, right);
             right.button = PointerEventData.InputButton.Right;
-            GetPointerData(kMouseMiddleId, out middle, true);
+            GetPointerData(MiddlePointer, out middle, true);
             CopyFromTo(left, middle);
             middle.button = PointerEventData.InputButton.Middle;
 

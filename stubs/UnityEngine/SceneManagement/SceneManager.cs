@@ -57,7 +57,7 @@ namespace UnityEngine.SceneManagement
         {
             if (sceneName == null || !s_builders.TryGetValue(sceneName, out var build))
             {
-                Debug.LogError($"Scene '{sceneName}' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
+                Debug.LogError($"There is no scene '{sceneName}' to load: none was registered under that name.");
                 return null;
             }
             if (mode == LoadSceneMode.Single) foreach (var s in s_loaded.ToArray()) Unload(s);
