@@ -10,8 +10,7 @@ namespace InControl
         LeftStickUp, LeftStickDown, LeftStickLeft, LeftStickRight,
         RightStickUp, RightStickDown, RightStickLeft, RightStickRight,
         DPadUp, DPadDown, DPadLeft, DPadRight,
-        Action1, Action2, Action3, Action4,
-        Start, Back, Select, Command
+        Action1, Action2, Start, Command
     }
 
     public class OneAxisInputControl

@@ -17,7 +17,7 @@ namespace InControl
         public TwoAxisInputControl LeftStick { get; } = new TwoAxisInputControl();
         public TwoAxisInputControl RightStick { get; } = new TwoAxisInputControl();
         public TwoAxisInputControl DPad { get; } = new TwoAxisInputControl();
-        // Pressed while any button (Action1-4, Start, Back, Select) is.
+        // Pressed while any button (Action1, Action2, Start) is.
         public InputControl AnyButton { get; } = new InputControl();
 
         public InputDevice() : this(null) { }
@@ -25,9 +25,7 @@ namespace InControl
 
         public InputControl Action1 => GetControl(InputControlType.Action1);
         public InputControl Action2 => GetControl(InputControlType.Action2);
-        public InputControl Action3 => GetControl(InputControlType.Action3);
-        public InputControl Action4 => GetControl(InputControlType.Action4);
-        // As in InControl, Command is pressed with any of Start, Back or Select too.
+        // As in InControl, Command is pressed with Start too.
         public InputControl Command => GetControl(InputControlType.Command);
         public bool CommandWasPressed => Command.WasPressed;
         public InputControl LeftStickUp => GetControl(InputControlType.LeftStickUp);
@@ -54,9 +52,9 @@ namespace InControl
                 var type = pair.Key;
                 float v = Raw(type);
                 if (type == InputControlType.Command)
-                    v = Mathf.Max(Mathf.Max(v, Raw(InputControlType.Start)), Mathf.Max(Raw(InputControlType.Back), Raw(InputControlType.Select)));
+                    v = Mathf.Max(v, Raw(InputControlType.Start));
                 changed |= pair.Value.Commit(v);
-                if (type >= InputControlType.Action1 && type <= InputControlType.Select) anyButton |= pair.Value.IsPressed;
+                if (type >= InputControlType.Action1 && type <= InputControlType.Start) anyButton |= pair.Value.IsPressed;
             }
             AnyButton.Commit(anyButton ? 1f : 0f);
             LeftStick.Commit(Axes(InputControlType.LeftStickUp));

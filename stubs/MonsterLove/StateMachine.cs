@@ -11,7 +11,7 @@ namespace MonsterLove.StateMachine
 
     internal interface IStateMachine
     {
-        void Call(int which); // 0 Update, 1 FixedUpdate, 2 LateUpdate
+        void Call(int which); // 0 Update, 1 FixedUpdate
     }
 
     public class StateMachine<T> : IStateMachine where T : struct, IConvertible, IComparable
@@ -20,7 +20,7 @@ namespace MonsterLove.StateMachine
         {
             public Action enter, exit;
             public Func<IEnumerator> enterRoutine, exitRoutine;
-            public readonly Action[] frame = new Action[3];
+            public readonly Action[] frame = new Action[2];
         }
 
         readonly MonoBehaviour owner;
@@ -46,7 +46,6 @@ namespace MonsterLove.StateMachine
                 Bind(name + "_Exit", out m.exit, out m.exitRoutine);
                 Bind(name + "_Update", out m.frame[0], out _);
                 Bind(name + "_FixedUpdate", out m.frame[1], out _);
-                Bind(name + "_LateUpdate", out m.frame[2], out _);
                 states[value] = m;
             }
             runner = owner.GetComponent<StateMachineRunner>() ?? owner.gameObject.AddComponent<StateMachineRunner>();
@@ -126,14 +125,13 @@ namespace MonsterLove.StateMachine
         }
     }
 
-    // Added to the owner's GameObject by Initialize; drives the states' _Update/_FixedUpdate/_LateUpdate.
+    // Added to the owner's GameObject by Initialize; drives the states' _Update/_FixedUpdate.
     internal sealed class StateMachineRunner : MonoBehaviour
     {
         [NonSerialized] internal readonly List<IStateMachine> machines = new List<IStateMachine>();
 
         void FixedUpdate() => Run(1);
         void Update() => Run(0);
-        void LateUpdate() => Run(2);
 
         void Run(int which)
         {

@@ -10,11 +10,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Write(LogType.Log, message?.ToString() ?? "Null", "");
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Write(LogType.Warning, message?.ToString() ?? "Null", "");
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Write(LogType.Error, message?.ToString() ?? "Null", "");
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception)
         {
             // The top frame, and the first script frame below it when the top one is inside the stand-in.

@@ -11,10 +11,8 @@ namespace UnityEngine
         static int level = 5;
 
         public static string[] names => (string[])levels.Clone();
-        static int aa = 2, vsync = 1;
-        // Like Unity: MSAA takes 0, 2, 4 or 8 (others go down to the next valid one); vSyncCount 0..4.
-        public static int antiAliasing { get => aa; set => aa = value >= 8 ? 8 : value >= 4 ? 4 : value >= 2 ? 2 : 0; }
-        public static int vSyncCount { get => vsync; set => vsync = Mathf.Clamp(value, 0, 4); }
+        public static int antiAliasing { get; set; } = 2;
+        public static int vSyncCount { get; set; } = 1;
         public static ShadowProjection shadowProjection { get; set; } = ShadowProjection.StableFit;
         public static ShadowResolution shadowResolution { get; set; } = ShadowResolution.VeryHigh;
         public static AnisotropicFiltering anisotropicFiltering { get; set; } = AnisotropicFiltering.ForceEnable;
@@ -24,7 +22,7 @@ namespace UnityEngine
         // Like Unity, a level brings its own preset for the settings above (shadow projection stays).
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true)
         {
-            level = Mathf.Clamp(index, 0, levels.Length - 1);
+            level = System.Math.Clamp(index, 0, levels.Length - 1);
             antiAliasing = level >= 4 ? 2 : 0;
             vSyncCount = level >= 2 ? 1 : 0;
             shadowResolution = level <= 1 ? ShadowResolution.Low : level <= 3 ? ShadowResolution.Medium : (ShadowResolution)(level - 2);

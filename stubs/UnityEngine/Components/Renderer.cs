@@ -1,6 +1,4 @@
 // Stand-in for Unity's Renderer, MeshRenderer, SkinnedMeshRenderer, LineRenderer and TextMesh (UnityEngine): nothing is drawn.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public class Renderer : Component
@@ -31,18 +29,7 @@ namespace UnityEngine
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
 
-    public class LineRenderer : Renderer
-    {
-        List<Vector3> m_Positions = new List<Vector3>();
-        public int positionCount
-        {
-            get => m_Positions.Count;
-            set { while (m_Positions.Count < value) m_Positions.Add(Vector3.zero); if (m_Positions.Count > value) m_Positions.RemoveRange(value, m_Positions.Count - value); }
-        }
-        public void SetVertexCount(int count) => positionCount = count;
-        public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
-        public Vector3 GetPosition(int index) => m_Positions[index];
-    }
+    public class LineRenderer : Renderer { }
 
     public class TextMesh : Component
     {

@@ -3,13 +3,8 @@ namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
 
-    [System.Flags]
-    public enum RigidbodyConstraints
-    {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
-    }
+    // Only None is ever set, so nothing is frozen.
+    public enum RigidbodyConstraints { None = 0 }
 
     public class Rigidbody : Component
     {
@@ -55,16 +50,8 @@ namespace UnityEngine
 
         void Step(float dt)
         {
-            var c = constraints;
             Vector3 v = velocity, w = angularVelocity;
-            if ((c & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;
-            if ((c & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
-            if ((c & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
-            if ((c & RigidbodyConstraints.FreezeRotationX) != 0) w.x = 0;
-            if ((c & RigidbodyConstraints.FreezeRotationY) != 0) w.y = 0;
-            if ((c & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0;
-            if (w.magnitude > MaxAngularVelocity) w = w.normalized * MaxAngularVelocity;
-            velocity = v; angularVelocity = w;
+            if (w.magnitude > MaxAngularVelocity) angularVelocity = w = w.normalized * MaxAngularVelocity;
             if (v.sqrMagnitude > 0) transform.position += v * dt;
             float a = w.magnitude * dt * Mathf.Rad2Deg;
             if (a > 0) transform.rotation = Quaternion.AngleAxis(a, w) * transform.rotation;

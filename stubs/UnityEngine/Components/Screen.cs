@@ -5,13 +5,12 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
-        public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
+        public override string ToString() => width + " x " + height;
     }
 
     public static class Screen
     {
-        static Resolution R(int w, int h) => new Resolution { width = w, height = h, refreshRate = 60 };
+        static Resolution R(int w, int h) => new Resolution { width = w, height = h };
         static readonly Resolution[] modes = { R(1280, 720), R(1366, 768), R(1600, 900), R(1920, 1080) };
 
         public static Resolution[] resolutions => (Resolution[])modes.Clone();
@@ -20,7 +19,7 @@ namespace UnityEngine
         public static int height => currentResolution.height;
         public static bool fullScreen { get; set; } = true;
 
-        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate = 0)
+        public static void SetResolution(int width, int height, bool fullscreen)
         {
             currentResolution = R(width, height);
             fullScreen = fullscreen;

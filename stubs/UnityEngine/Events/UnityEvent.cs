@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEvent family (UnityEngine.Events): persistent calls (from views) then runtime listeners.
+// Stand-in for Unity's UnityEvent family (UnityEngine.Events): the persistent calls that the views wire up.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -6,9 +6,6 @@ using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
-
     [Serializable]
     public abstract class UnityEventBase
     {
@@ -18,7 +15,7 @@ namespace UnityEngine.Events
         internal void AddPersistent(Object target, MethodInfo method, bool hasArg, object arg) =>
             m_calls.Add(new PersistentCall { target = target, method = method, hasArg = hasArg, arg = arg });
 
-        // New event of the same type with the persistent calls' targets remapped (runtime listeners are not serialized).
+        // New event of the same type with the persistent calls' targets remapped.
         internal UnityEventBase CloneWith(Func<Object, Object> remap)
         {
             var e = (UnityEventBase)Activator.CreateInstance(GetType(), true);
@@ -45,28 +42,12 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        readonly List<UnityAction> m_listeners = new List<UnityAction>();
-        public void AddListener(UnityAction call) => m_listeners.Add(call);
-        public void RemoveListener(UnityAction call) => m_listeners.Remove(call);
-        public void RemoveAllListeners() => m_listeners.Clear();
-        public void Invoke()
-        {
-            InvokePersistent(false, null);
-            foreach (var l in m_listeners.ToArray()) l();
-        }
+        public void Invoke() => InvokePersistent(false, null);
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        readonly List<UnityAction<T0>> m_listeners = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) => m_listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => m_listeners.Remove(call);
-        public void RemoveAllListeners() => m_listeners.Clear();
-        public void Invoke(T0 arg0)
-        {
-            InvokePersistent(true, arg0);
-            foreach (var l in m_listeners.ToArray()) l(arg0);
-        }
+        public void Invoke(T0 arg0) => InvokePersistent(true, arg0);
     }
 }

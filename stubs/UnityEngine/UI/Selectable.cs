@@ -1,6 +1,5 @@
 // Stand-in for Unity's Selectable (UnityEngine.UI): interactable state, selection/pointer states and navigation between selectables.
 using System;
-using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -9,16 +8,11 @@ namespace UnityEngine.UI
     {
         protected enum SelectionState { Normal, Highlighted, Pressed, Disabled }
 
-        // Enabled selectables on active objects: the candidates of automatic navigation.
-        static readonly List<Selectable> s_List = new List<Selectable>();
-
         [SerializeField] Navigation m_Navigation = Navigation.defaultNavigation;
-        [SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
+        [SerializeField] ColorBlock m_Colors = new ColorBlock { fadeDuration = 0.1f };
         [SerializeField] bool m_Interactable = true;
         // Runtime state, not copied by Instantiate.
         [NonSerialized] bool isPointerInside, isPointerDown, hasSelection;
-        // The state last shown by DoStateTransition (Unity would tint the target graphic with it).
-        [NonSerialized] SelectionState m_ShownState;
 
         public Navigation navigation { get { return m_Navigation; } set { m_Navigation = value; } }
         public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
@@ -49,7 +43,8 @@ namespace UnityEngine.UI
             }
         }
 
-        protected virtual void DoStateTransition(SelectionState state, bool instant) { m_ShownState = state; }
+        // Unity would tint the target graphic for the state; nothing is drawn here.
+        protected virtual void DoStateTransition(SelectionState state, bool instant) { }
 
         void Evaluate()
         {
@@ -59,7 +54,6 @@ namespace UnityEngine.UI
         protected override void OnEnable()
         {
             base.OnEnable();
-            s_List.Add(this);
             var es = EventSystem.current;
             hasSelection = es != null && es.currentSelectedGameObject == gameObject;
             DoStateTransition(currentSelectionState, true);
@@ -67,7 +61,6 @@ namespace UnityEngine.UI
 
         protected override void OnDisable()
         {
-            s_List.Remove(this);
             isPointerInside = isPointerDown = hasSelection = false;
             DoStateTransition(SelectionState.Normal, true);
             base.OnDisable();
@@ -80,37 +73,13 @@ namespace UnityEngine.UI
             es.SetSelectedGameObject(gameObject);
         }
 
-        // Explicit mode uses the links; Horizontal/Vertical/Automatic search in that direction.
-        public virtual Selectable FindSelectableOnLeft() { return Find(m_Navigation.selectOnLeft, Navigation.Mode.Horizontal, -transform.right); }
-        public virtual Selectable FindSelectableOnRight() { return Find(m_Navigation.selectOnRight, Navigation.Mode.Horizontal, transform.right); }
-        public virtual Selectable FindSelectableOnUp() { return Find(m_Navigation.selectOnUp, Navigation.Mode.Vertical, transform.up); }
-        public virtual Selectable FindSelectableOnDown() { return Find(m_Navigation.selectOnDown, Navigation.Mode.Vertical, -transform.up); }
+        // Only Explicit mode leads anywhere, by its links: there is no search for a neighbour.
+        public Selectable FindSelectableOnLeft() { return Find(m_Navigation.selectOnLeft); }
+        public Selectable FindSelectableOnRight() { return Find(m_Navigation.selectOnRight); }
+        public Selectable FindSelectableOnUp() { return Find(m_Navigation.selectOnUp); }
+        public Selectable FindSelectableOnDown() { return Find(m_Navigation.selectOnDown); }
 
-        Selectable Find(Selectable explicitTarget, Navigation.Mode axis, Vector3 dir)
-        {
-            if (m_Navigation.mode == Navigation.Mode.Explicit) return explicitTarget;
-            return (m_Navigation.mode & axis) != 0 ? FindSelectable(dir) : null;
-        }
-
-        // The interactable, navigable selectable whose world position lies in direction dir and
-        // scores best on cos(angle)/distance: near and in line wins.
-        public Selectable FindSelectable(Vector3 dir)
-        {
-            dir = dir.normalized;
-            Vector3 pos = transform.position;
-            float best = float.NegativeInfinity;
-            Selectable pick = null;
-            foreach (var sel in s_List)
-            {
-                if (sel == this || sel == null || !sel.IsInteractable() || sel.m_Navigation.mode == Navigation.Mode.None) continue;
-                Vector3 v = sel.transform.position - pos;
-                float dot = dir.x * v.x + dir.y * v.y + dir.z * v.z;
-                if (dot <= 0f) continue;
-                float score = dot / v.sqrMagnitude;
-                if (score > best) { best = score; pick = sel; }
-            }
-            return pick;
-        }
+        Selectable Find(Selectable explicitTarget) { return m_Navigation.mode == Navigation.Mode.Explicit ? explicitTarget : null; }
 
         void Navigate(AxisEventData eventData, Selectable sel)
         {

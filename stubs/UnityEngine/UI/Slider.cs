@@ -35,7 +35,7 @@ namespace UnityEngine.UI
         }
 
         // Left/right steps the value (1, or a tenth of the range) unless navigation leads somewhere
-        // in that direction; automatic navigation never leaves sideways. Up/down navigate.
+        // in that direction. Up/down navigate.
         public override void OnMove(AxisEventData eventData)
         {
             if (!IsActive() || !IsInteractable()) { base.OnMove(eventData); return; }
@@ -44,9 +44,6 @@ namespace UnityEngine.UI
             else if (eventData.moveDir == MoveDirection.Right && FindSelectableOnRight() == null) Set(value + step, true);
             else base.OnMove(eventData);
         }
-
-        public override Selectable FindSelectableOnLeft() { return navigation.mode == Navigation.Mode.Automatic ? null : base.FindSelectableOnLeft(); }
-        public override Selectable FindSelectableOnRight() { return navigation.mode == Navigation.Mode.Automatic ? null : base.FindSelectableOnRight(); }
 
         public override void OnPointerDown(PointerEventData eventData)
         {
