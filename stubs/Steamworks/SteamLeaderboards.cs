@@ -15,8 +15,7 @@ namespace Steamworks
     public sealed class Leaderboard
     {
         internal readonly Dictionary<ulong, LeaderboardEntry> entries = new Dictionary<ulong, LeaderboardEntry>();
-        public string Name { get; }
-        internal Leaderboard(string name) { Name = name; }
+        internal Leaderboard() { }
     }
 
     // Each call returns false (and never answers) when Steam is not running.
@@ -26,7 +25,7 @@ namespace Steamworks
 
         public static bool FindOrCreate(string name, Action<Leaderboard> onResult)
         {
-            if (!boards.TryGetValue(name, out var board)) boards[name] = board = new Leaderboard(name);
+            if (!boards.TryGetValue(name, out var board)) boards[name] = board = new Leaderboard();
             return SteamAPI.Post(() => onResult(board));
         }
 

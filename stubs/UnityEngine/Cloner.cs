@@ -45,7 +45,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
         {
-            var dst = new GameObject(src.name) { tag = src.tag, layer = src.layer };
+            var dst = new GameObject(src.name) { tag = src.tag };
             dst.m_activeSelf = src.m_activeSelf;
             map[src] = dst;
             foreach (var c in src.m_components.Where(c => !c.m_destroyed))

@@ -10,18 +10,14 @@ namespace UnityEngine
         [NonSerialized] internal GameObject m_go;
         public GameObject gameObject => m_go;
         public Transform transform => m_go.transform;
-        public string tag { get => m_go.tag; set => m_go.tag = value; }
         internal override string GetName() => m_go?.name;
         internal override void SetName(string value) => m_go.name = value;
 
         public T GetComponent<T>() => m_go.GetComponent<T>();
-        public Component GetComponent(Type type) => m_go.GetComponent(type);
         public T[] GetComponents<T>() => m_go.GetComponents<T>();
-        public T GetComponentInChildren<T>() => m_go.GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => m_go.GetComponentInChildren<T>(includeInactive);
+        public T GetComponentInChildren<T>() => m_go.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => m_go.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_go.GetComponentsInChildren<T>(includeInactive);
-        public void SendMessage(string methodName) => m_go.SendMessage(methodName, null);
         public void SendMessage(string methodName, object value) => m_go.SendMessage(methodName, value);
     }
 

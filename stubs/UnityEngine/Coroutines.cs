@@ -15,7 +15,6 @@ namespace UnityEngine
     {
         public bool isDone => true;
         public float progress => 1f;
-        public bool allowSceneActivation { get; set; } = true;
     }
     public class ResourceRequest : AsyncOperation
     {
@@ -26,7 +25,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_owner;
-        internal IEnumerator m_root;
         internal string m_method;
         internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         internal object m_wait;           // what the coroutine waits on
@@ -49,7 +47,7 @@ namespace UnityEngine
                 Debug.LogError($"No coroutine can start on '{owner?.name}': its object is not active.");
                 return null;
             }
-            var c = new Coroutine { m_owner = owner, m_root = routine, m_method = method };
+            var c = new Coroutine { m_owner = owner, m_method = method };
             c.m_stack.Push(routine);
             s_coroutines.Add(c);
             Step(c);

@@ -24,7 +24,6 @@ namespace UnityEngine
             catch (TargetInvocationException ex) { PlayerLoop.Rethrow(ex); throw; }
             return PlayerLoop.StartCoroutine(this, e, methodName);
         }
-        public void StopCoroutine(IEnumerator routine) => PlayerLoop.StopCoroutines(this, c => c.m_root == routine);
         public void StopCoroutine(Coroutine routine) => PlayerLoop.StopCoroutines(this, c => c == routine);
         public void StopCoroutine(string methodName) => PlayerLoop.StopCoroutines(this, c => c.m_method == methodName);
         public void StopAllCoroutines() => PlayerLoop.StopCoroutines(this, c => true);

@@ -27,14 +27,12 @@ namespace UnityEngine
             return an || bn ? an && bn : ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !IsNull(o);
 
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t)
+        public static void Destroy(Object obj)
         {
-            if (IsNull(obj)) return;
-            if (t > 0) PlayerLoop.DestroyLater(obj, Time.time + t);
-            else if (!obj.m_destroyPending) { obj.m_destroyPending = true; PlayerLoop.DestroyLater(obj, -1f); }
+            if (IsNull(obj) || obj.m_destroyPending) return;
+            obj.m_destroyPending = true;
+            PlayerLoop.DestroyLater(obj);
         }
         public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) PlayerLoop.DestroyNow(obj); }
 

@@ -17,7 +17,7 @@ namespace UnityEngine
         static readonly List<GameObject> s_objects = new List<GameObject>();
         static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
         static List<MonoBehaviour> s_pending; // Awake/OnEnable deferred while a scene or a clone is built
-        static readonly List<(Object obj, float at)> s_destroyQueue = new List<(Object, float)>();
+        static readonly List<Object> s_destroyQueue = new List<Object>();
 
         public static void RunFrames(int n) { for (int i = 0; i < n && !quitRequested; i++) RunFrame(); }
 
@@ -153,16 +153,15 @@ namespace UnityEngine
         }
 
         // ---- destroying ----
-        internal static void DestroyLater(Object obj, float at) => s_destroyQueue.Add((obj, at));
+        internal static void DestroyLater(Object obj) => s_destroyQueue.Add(obj);
 
         static void ProcessDestroys()
         {
-            while (true)
+            while (s_destroyQueue.Count > 0)
             {
-                var due = s_destroyQueue.Where(d => d.at < 0 || Time.time >= d.at).ToList();
-                if (due.Count == 0) break;
-                s_destroyQueue.RemoveAll(d => d.at < 0 || Time.time >= d.at);
-                foreach (var d in due) if (!d.obj.m_destroyed) DestroyNow(d.obj);
+                var due = s_destroyQueue.ToList();
+                s_destroyQueue.Clear();
+                foreach (var obj in due) if (!obj.m_destroyed) DestroyNow(obj);
             }
             s_objects.RemoveAll(g => g.m_destroyed);
             s_behaviours.RemoveAll(b => b.m_destroyed);

@@ -71,7 +71,6 @@ namespace UnityEngine
         }
         static float Wrap(float a) { a %= 360f; return a < 0 ? a + 360f : a; }
 
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
         public static Quaternion LookRotation(Vector3 forward, Vector3 up)
         {
             var f = forward.normalized;

@@ -15,7 +15,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => m_pos; set => m_pos = value; }
         public Quaternion localRotation { get => m_rot; set => m_rot = value; }
         public Vector3 localScale { get => m_scale; set => m_scale = value; }
-        public Vector3 localEulerAngles { get => m_rot.eulerAngles; set => m_rot = Quaternion.Euler(value); }
 
         public Vector3 position
         {
@@ -27,10 +26,9 @@ namespace UnityEngine
             get => m_parent == null ? m_rot : m_parent.rotation * m_rot;
             set => m_rot = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => m_parent == null ? m_scale : Vector3.Scale(m_parent.lossyScale, m_scale);
 
-        public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
+        public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
 
@@ -91,7 +89,6 @@ namespace UnityEngine
         public int childCount => m_children.Count;
         public Transform GetChild(int index) => m_children[index];
         public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
-        public int GetSiblingIndex() => m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (m_parent == null) return;
@@ -116,14 +113,14 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        Vector2 m_sizeDelta, m_pivot = new Vector2(0.5f, 0.5f);
+        Vector2 m_sizeDelta;
         public Vector2 anchoredPosition
         {
             get => new Vector2(localPosition.x, localPosition.y);
             set => localPosition = new Vector3(value.x, value.y, localPosition.z);
         }
         public Vector2 sizeDelta { get => m_sizeDelta; set => m_sizeDelta = value; }
-        public Vector2 pivot { get => m_pivot; set => m_pivot = value; }
-        public Rect rect => new Rect(-m_pivot.x * m_sizeDelta.x, -m_pivot.y * m_sizeDelta.y, m_sizeDelta.x, m_sizeDelta.y);
+        // Centred on its position (the pivot in the middle).
+        public Rect rect => new Rect(-0.5f * m_sizeDelta.x, -0.5f * m_sizeDelta.y, m_sizeDelta.x, m_sizeDelta.y);
     }
 }

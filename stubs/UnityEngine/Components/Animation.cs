@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public class AnimationState
     {
-        public string name { get; internal set; }
         public float speed { get; set; } = 1f;
     }
 
@@ -21,7 +20,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!states.TryGetValue(name, out AnimationState s)) states[name] = s = new AnimationState { name = name };
+                if (!states.TryGetValue(name, out AnimationState s)) states[name] = s = new AnimationState();
                 return s;
             }
         }

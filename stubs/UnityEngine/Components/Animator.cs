@@ -12,7 +12,6 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public float speed { get; set; } = 1f;
 
         // Last state passed to Play (no animation runs).
         [NonSerialized] internal string playingState;

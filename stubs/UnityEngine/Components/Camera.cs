@@ -6,7 +6,6 @@ namespace UnityEngine
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
 
         // Width over height of this camera's part of the screen.
         public float aspect => Screen.width * rect.width / (Screen.height * rect.height);

@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public static class Physics
@@ -24,7 +23,7 @@ namespace UnityEngine
                 if (Enter(c.bounds, origin, d, out float t) && t <= best)
                 {
                     best = t; found = true;
-                    hitInfo = new RaycastHit { collider = c, point = origin + d * t, distance = t };
+                    hitInfo = new RaycastHit { collider = c, point = origin + d * t };
                 }
             }
             return found;

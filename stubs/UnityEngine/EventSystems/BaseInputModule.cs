@@ -31,8 +31,6 @@ namespace UnityEngine.EventSystems
         protected virtual AxisEventData GetAxisEventData(float x, float y, float moveDeadZone)
         {
             if (m_AxisEventData == null) m_AxisEventData = new AxisEventData(eventSystem);
-            m_AxisEventData.Reset();
-            m_AxisEventData.moveVector = new Vector2(x, y);
             m_AxisEventData.moveDir = DetermineMoveDirection(x, y, moveDeadZone);
             return m_AxisEventData;
         }
@@ -40,7 +38,6 @@ namespace UnityEngine.EventSystems
         protected virtual BaseEventData GetBaseEventData()
         {
             if (m_BaseEventData == null) m_BaseEventData = new BaseEventData(eventSystem);
-            m_BaseEventData.Reset();
             return m_BaseEventData;
         }
 

@@ -7,10 +7,8 @@ namespace UnityEngine.EventSystems
 
     public abstract class AbstractEventData
     {
-        protected bool m_Used;
-        public virtual void Reset() { m_Used = false; }
-        public virtual void Use() { m_Used = true; }
-        public virtual bool used { get { return m_Used; } }
+        // No handler here marks an event as used, so none ever is.
+        public virtual bool used { get { return false; } }
     }
 
     public class BaseEventData : AbstractEventData
@@ -27,9 +25,8 @@ namespace UnityEngine.EventSystems
 
     public class AxisEventData : BaseEventData
     {
-        public Vector2 moveVector { get; set; }
         public MoveDirection moveDir { get; set; }
-        public AxisEventData(EventSystem eventSystem) : base(eventSystem) { moveVector = Vector2.zero; moveDir = MoveDirection.None; }
+        public AxisEventData(EventSystem eventSystem) : base(eventSystem) { moveDir = MoveDirection.None; }
     }
 
     public struct RaycastResult
@@ -51,7 +48,6 @@ namespace UnityEngine.EventSystems
         public RaycastResult pointerCurrentRaycast { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
         public bool eligibleForClick { get; set; }
-        public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
@@ -62,7 +58,7 @@ namespace UnityEngine.EventSystems
         public bool dragging { get; set; }
         public InputButton button { get; set; }
 
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { pointerId = -1; useDragThreshold = true; }
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { useDragThreshold = true; }
 
         // A new press target remembers the previous one as lastPress (used for multi-click counting).
         public GameObject pointerPress

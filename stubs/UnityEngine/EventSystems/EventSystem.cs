@@ -26,7 +26,6 @@ namespace UnityEngine.EventSystems
         public bool sendNavigationEvents { get { return m_navigate; } set { m_navigate = value; } }
         public int pixelDragThreshold { get { return m_DragThreshold; } set { m_DragThreshold = value; } }
         public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
-        public BaseInputModule currentInputModule { get { return m_CurrentInputModule; } }
         public bool alreadySelecting { get { return m_selecting; } }
 
         // The old selection gets OnDeselect, then the new one OnSelect. Selecting from inside a
@@ -52,7 +51,6 @@ namespace UnityEngine.EventSystems
         public void SetSelectedGameObject(GameObject selected)
         {
             if (m_selectData == null) m_selectData = new BaseEventData(this);
-            m_selectData.Reset();
             SetSelectedGameObject(selected, m_selectData);
         }
 

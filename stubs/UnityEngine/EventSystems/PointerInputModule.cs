@@ -48,7 +48,7 @@ namespace UnityEngine.EventSystems
         protected bool GetPointerData(int id, out PointerEventData data, bool create)
         {
             if (m_PointerData.TryGetValue(id, out data) || !create) return false;
-            data = new PointerEventData(eventSystem) { pointerId = id };
+            data = new PointerEventData(eventSystem);
             m_PointerData.Add(id, data);
             return true;
         }
@@ -69,7 +69,6 @@ namespace UnityEngine.EventSystems
         {
             PointerEventData left;
             bool created = GetPointerData(LeftPointer, out left, true);
-            left.Reset();
             Vector3 mouse = Input.mousePosition;
             var pos = new Vector2(mouse.x, mouse.y);
             if (created) left.position = pos;

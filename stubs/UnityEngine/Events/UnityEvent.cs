@@ -23,8 +23,6 @@ namespace UnityEngine.Events
             return e;
         }
 
-        public int GetPersistentEventCount() => m_calls.Count;
-
         protected void InvokePersistent(bool hasDynamic, object dynamicArg)
         {
             foreach (var c in m_calls.ToArray())

@@ -13,9 +13,7 @@ namespace UnityEngine.SceneManagement
     {
         internal readonly SceneData m_data;
         internal Scene(SceneData data) { m_data = data; }
-        public string name => m_data?.name;
         public bool isLoaded => m_data != null && m_data.loaded;
-        public bool IsValid() => m_data != null;
         public GameObject[] GetRootGameObjects() => m_data == null ? new GameObject[0] : SceneManager.Roots(m_data).ToArray();
         public static bool operator ==(Scene a, Scene b) => a.m_data == b.m_data;
         public static bool operator !=(Scene a, Scene b) => a.m_data != b.m_data;
