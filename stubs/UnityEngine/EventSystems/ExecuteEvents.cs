@@ -11,7 +11,7 @@ namespace UnityEngine.EventSystems
         public static T ValidateEventData<T>(BaseEventData data) where T : class
         {
             var result = data as T;
-            if (result == null) throw new ArgumentException("A handler of " + typeof(T).Name + " was sent " + (data == null ? "no event data" : data.GetType().Name) + ".");
+            if (result == null) throw new ArgumentException("This event takes " + typeof(T).Name + " but was given " + (data == null ? "no event data" : data.GetType().Name) + ".");
             return result;
         }
 
