@@ -16,7 +16,7 @@ namespace UnityEngine
 
         internal static Object Clone(Object original, Transform parent, bool placed, Vector3 position, Quaternion rotation)
         {
-            if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (Object.IsNull(original)) throw new ArgumentException("Instantiate needs an object to copy, and got none.");
             var go = original as GameObject ?? (original as Component)?.gameObject;
             if (go == null)
             {
@@ -45,7 +45,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
         {
-            var dst = new GameObject(src.name) { tag = src.tag, layer = src.layer };
+            var dst = new GameObject(src.name) { tag = src.tag };
             dst.m_activeSelf = src.m_activeSelf;
             map[src] = dst;
             foreach (var c in src.m_components.Where(c => !c.m_destroyed))

@@ -16,7 +16,7 @@ namespace UnityEngine
             var m = PlayerLoop.FindMethod(GetType(), methodName, value == null ? 0 : 1);
             if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
             {
-                Debug.LogError($"Coroutine '{methodName}' couldn't be started!");
+                Debug.LogError($"{GetType().Name} has no coroutine method '{methodName}' to start.");
                 return null;
             }
             IEnumerator e;
@@ -24,7 +24,6 @@ namespace UnityEngine
             catch (TargetInvocationException ex) { PlayerLoop.Rethrow(ex); throw; }
             return PlayerLoop.StartCoroutine(this, e, methodName);
         }
-        public void StopCoroutine(IEnumerator routine) => PlayerLoop.StopCoroutines(this, c => c.m_root == routine);
         public void StopCoroutine(Coroutine routine) => PlayerLoop.StopCoroutines(this, c => c == routine);
         public void StopCoroutine(string methodName) => PlayerLoop.StopCoroutines(this, c => c.m_method == methodName);
         public void StopAllCoroutines() => PlayerLoop.StopCoroutines(this, c => true);

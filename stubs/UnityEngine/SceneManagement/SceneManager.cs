@@ -13,9 +13,7 @@ namespace UnityEngine.SceneManagement
     {
         internal readonly SceneData m_data;
         internal Scene(SceneData data) { m_data = data; }
-        public string name => m_data?.name;
         public bool isLoaded => m_data != null && m_data.loaded;
-        public bool IsValid() => m_data != null;
         public GameObject[] GetRootGameObjects() => m_data == null ? new GameObject[0] : SceneManager.Roots(m_data).ToArray();
         public static bool operator ==(Scene a, Scene b) => a.m_data == b.m_data;
         public static bool operator !=(Scene a, Scene b) => a.m_data != b.m_data;
@@ -57,7 +55,7 @@ namespace UnityEngine.SceneManagement
         {
             if (sceneName == null || !s_builders.TryGetValue(sceneName, out var build))
             {
-                Debug.LogError($"Scene '{sceneName}' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
+                Debug.LogError($"There is no scene '{sceneName}' to load: none was registered under that name.");
                 return null;
             }
             if (mode == LoadSceneMode.Single) foreach (var s in s_loaded.ToArray()) Unload(s);
