@@ -45,7 +45,7 @@ public static class Match
         }
     }
 
-    // Title -> Versus or Co-op -> Add Player for each name (join, type it, submit) -> Start -> the
+    // Title (if shown) -> Versus or Co-op -> Add Player for each name (join, type it, submit) -> Start -> the
     // first level (Stonehenge) -> Play.
     public static void JoinByMenus(bool coop, params string[] names)
     {
