@@ -4,7 +4,7 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
-        Material[] m_Materials = { new Material { name = "Default-Material" } };
+        Material[] m_materials = { new Material { name = "Default-Material" } };
         [System.NonSerialized] bool instanced;
 
         // As in Unity, material/materials give this renderer its own copies of the shared
@@ -13,17 +13,17 @@ namespace UnityEngine
         {
             if (instanced) return;
             instanced = true;
-            for (int i = 0; i < m_Materials.Length; i++)
-                if (m_Materials[i] != null) m_Materials[i] = new Material(m_Materials[i]) { name = m_Materials[i].name + " (Instance)" };
+            for (int i = 0; i < m_materials.Length; i++)
+                if (m_materials[i] != null) m_materials[i] = new Material(m_materials[i]) { name = m_materials[i].name + " (Instance)" };
         }
 
         public Material sharedMaterial
         {
-            get => m_Materials.Length > 0 ? m_Materials[0] : null;
-            set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
+            get => m_materials.Length > 0 ? m_materials[0] : null;
+            set { if (m_materials.Length == 0) m_materials = new Material[1]; m_materials[0] = value; }
         }
         public Material material { get { Instance(); return sharedMaterial; } set => sharedMaterial = value; }
-        public Material[] materials { get { Instance(); return (Material[])m_Materials.Clone(); } set => m_Materials = (Material[])value.Clone(); }
+        public Material[] materials { get { Instance(); return (Material[])m_materials.Clone(); } set => m_materials = (Material[])value.Clone(); }
     }
 
     public class MeshRenderer : Renderer { }

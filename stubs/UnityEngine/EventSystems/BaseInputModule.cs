@@ -3,13 +3,13 @@ namespace UnityEngine.EventSystems
 {
     public abstract class BaseInputModule : UIBehaviour
     {
-        [System.NonSerialized] EventSystem m_EventSystem;
-        [System.NonSerialized] AxisEventData m_AxisEventData;
-        [System.NonSerialized] BaseEventData m_BaseEventData;
+        [System.NonSerialized] EventSystem m_system;
+        [System.NonSerialized] AxisEventData m_axisData;
+        [System.NonSerialized] BaseEventData m_baseData;
 
         protected EventSystem eventSystem
         {
-            get { if (m_EventSystem == null) m_EventSystem = GetComponent<EventSystem>(); return m_EventSystem; }
+            get { if (m_system == null) m_system = GetComponent<EventSystem>(); return m_system; }
         }
 
         public abstract void Process();
@@ -30,15 +30,15 @@ namespace UnityEngine.EventSystems
 
         protected virtual AxisEventData GetAxisEventData(float x, float y, float moveDeadZone)
         {
-            if (m_AxisEventData == null) m_AxisEventData = new AxisEventData(eventSystem);
-            m_AxisEventData.moveDir = DetermineMoveDirection(x, y, moveDeadZone);
-            return m_AxisEventData;
+            if (m_axisData == null) m_axisData = new AxisEventData(eventSystem);
+            m_axisData.moveDir = DetermineMoveDirection(x, y, moveDeadZone);
+            return m_axisData;
         }
 
         protected virtual BaseEventData GetBaseEventData()
         {
-            if (m_BaseEventData == null) m_BaseEventData = new BaseEventData(eventSystem);
-            return m_BaseEventData;
+            if (m_baseData == null) m_baseData = new BaseEventData(eventSystem);
+            return m_baseData;
         }
 
         // Exit goes to the old target and its parents, enter to the new target and its parents,

@@ -13,13 +13,13 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData : AbstractEventData
     {
-        readonly EventSystem m_EventSystem;
-        public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
+        readonly EventSystem m_system;
+        public BaseEventData(EventSystem eventSystem) { m_system = eventSystem; }
         // Setting it selects through the event system (deselect/select events).
         public GameObject selectedObject
         {
-            get { return m_EventSystem.currentSelectedGameObject; }
-            set { m_EventSystem.SetSelectedGameObject(value, this); }
+            get { return m_system.currentSelectedGameObject; }
+            set { m_system.SetSelectedGameObject(value, this); }
         }
     }
 
@@ -39,7 +39,7 @@ namespace UnityEngine.EventSystems
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
         public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
 
-        GameObject m_PointerPress;
+        GameObject m_pressed;
         public List<GameObject> hovered = new List<GameObject>();
         public GameObject pointerEnter { get; set; }
         public GameObject lastPress { get; private set; }
@@ -63,8 +63,8 @@ namespace UnityEngine.EventSystems
         // A new press target remembers the previous one as lastPress (used for multi-click counting).
         public GameObject pointerPress
         {
-            get { return m_PointerPress; }
-            set { if (m_PointerPress == value) return; lastPress = m_PointerPress; m_PointerPress = value; }
+            get { return m_pressed; }
+            set { if (m_pressed == value) return; lastPress = m_pressed; m_pressed = value; }
         }
 
         public bool IsPointerMoving() { return delta.sqrMagnitude > 0f; }

@@ -6,26 +6,26 @@ namespace UnityEngine.EventSystems
 {
     public class EventSystem : UIBehaviour
     {
-        static readonly List<EventSystem> s_Systems = new List<EventSystem>();
+        static readonly List<EventSystem> s_systems = new List<EventSystem>();
 
-        [SerializeField] GameObject m_FirstSelected;
+        [SerializeField] GameObject m_firstSelected;
         [SerializeField] bool m_navigate = true;
-        [SerializeField] int m_DragThreshold = 5;
-        [NonSerialized] GameObject m_CurrentSelected;
-        [NonSerialized] BaseInputModule m_CurrentInputModule;
+        [SerializeField] int m_dragThreshold = 5;
+        [NonSerialized] GameObject m_selected;
+        [NonSerialized] BaseInputModule m_module;
         [NonSerialized] bool m_selecting;
         [NonSerialized] BaseEventData m_selectData;
 
         public static EventSystem current
         {
-            get { s_Systems.RemoveAll(s => s == null); return s_Systems.Count > 0 ? s_Systems[0] : null; }
-            set { s_Systems.Remove(value); s_Systems.Insert(0, value); }
+            get { s_systems.RemoveAll(s => s == null); return s_systems.Count > 0 ? s_systems[0] : null; }
+            set { s_systems.Remove(value); s_systems.Insert(0, value); }
         }
 
-        public GameObject firstSelectedGameObject { get { return m_FirstSelected; } set { m_FirstSelected = value; } }
+        public GameObject firstSelectedGameObject { get { return m_firstSelected; } set { m_firstSelected = value; } }
         public bool sendNavigationEvents { get { return m_navigate; } set { m_navigate = value; } }
-        public int pixelDragThreshold { get { return m_DragThreshold; } set { m_DragThreshold = value; } }
-        public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
+        public int pixelDragThreshold { get { return m_dragThreshold; } set { m_dragThreshold = value; } }
+        public GameObject currentSelectedGameObject { get { return m_selected; } }
         public bool alreadySelecting { get { return m_selecting; } }
 
         // The old selection gets OnDeselect, then the new one OnSelect. Selecting from inside a
@@ -37,13 +37,13 @@ namespace UnityEngine.EventSystems
                 Debug.LogError("Cannot select " + selected + ": another selection change is still under way.");
                 return;
             }
-            if (selected == m_CurrentSelected) return;
+            if (selected == m_selected) return;
             m_selecting = true;
             try
             {
-                ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.deselectHandler);
-                m_CurrentSelected = selected;
-                ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.selectHandler);
+                ExecuteEvents.Execute(m_selected, pointer, ExecuteEvents.deselectHandler);
+                m_selected = selected;
+                ExecuteEvents.Execute(m_selected, pointer, ExecuteEvents.selectHandler);
             }
             finally { m_selecting = false; }
         }
@@ -54,21 +54,21 @@ namespace UnityEngine.EventSystems
             SetSelectedGameObject(selected, m_selectData);
         }
 
-        protected override void OnEnable() { base.OnEnable(); s_Systems.Add(this); }
+        protected override void OnEnable() { base.OnEnable(); s_systems.Add(this); }
 
         protected override void OnDisable()
         {
             ChangeEventModule(null);
-            s_Systems.Remove(this);
+            s_systems.Remove(this);
             base.OnDisable();
         }
 
         void ChangeEventModule(BaseInputModule module)
         {
-            if (m_CurrentInputModule == module) return;
-            if (m_CurrentInputModule != null) m_CurrentInputModule.DeactivateModule();
+            if (m_module == module) return;
+            if (m_module != null) m_module.DeactivateModule();
             if (module != null) module.ActivateModule();
-            m_CurrentInputModule = module;
+            m_module = module;
         }
 
         // Ticks every module, switches to the first that is supported and wants to activate (or,
@@ -79,18 +79,18 @@ namespace UnityEngine.EventSystems
             if (current != this) return;
             var modules = new List<BaseInputModule>();
             foreach (var m in GetComponents<BaseInputModule>()) if (m.IsActive()) modules.Add(m);
-            if (m_CurrentInputModule != null && !modules.Contains(m_CurrentInputModule)) ChangeEventModule(null);
+            if (m_module != null && !modules.Contains(m_module)) ChangeEventModule(null);
             foreach (var m in modules) m.UpdateModule();
 
             BaseInputModule next = null;
             foreach (var m in modules)
                 if (m.IsModuleSupported() && m.ShouldActivateModule()) { next = m; break; }
-            if (next == null && m_CurrentInputModule == null)
+            if (next == null && m_module == null)
                 foreach (var m in modules)
                     if (m.IsModuleSupported()) { next = m; break; }
 
-            if (next != null && next != m_CurrentInputModule) ChangeEventModule(next);
-            else if (m_CurrentInputModule != null) m_CurrentInputModule.Process();
+            if (next != null && next != m_module) ChangeEventModule(next);
+            else if (m_module != null) m_module.Process();
         }
     }
 }

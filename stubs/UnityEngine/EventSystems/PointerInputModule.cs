@@ -8,8 +8,8 @@ namespace UnityEngine.EventSystems
     {
         const int LeftPointer = -1, RightPointer = -2, MiddlePointer = -3;
 
-        [System.NonSerialized] protected Dictionary<int, PointerEventData> m_PointerData = new Dictionary<int, PointerEventData>();
-        [System.NonSerialized] readonly MouseState m_MouseState = new MouseState();
+        [System.NonSerialized] protected Dictionary<int, PointerEventData> m_pointers = new Dictionary<int, PointerEventData>();
+        [System.NonSerialized] readonly MouseState m_mouse = new MouseState();
 
         public class MouseButtonEventData
         {
@@ -47,9 +47,9 @@ namespace UnityEngine.EventSystems
 
         protected bool GetPointerData(int id, out PointerEventData data, bool create)
         {
-            if (m_PointerData.TryGetValue(id, out data) || !create) return false;
+            if (m_pointers.TryGetValue(id, out data) || !create) return false;
             data = new PointerEventData(eventSystem);
-            m_PointerData.Add(id, data);
+            m_pointers.Add(id, data);
             return true;
         }
 
@@ -86,10 +86,10 @@ namespace UnityEngine.EventSystems
             CopyFromTo(left, middle);
             middle.button = PointerEventData.InputButton.Middle;
 
-            m_MouseState.SetButtonState(PointerEventData.InputButton.Left, StateForMouseButton(0), left);
-            m_MouseState.SetButtonState(PointerEventData.InputButton.Right, StateForMouseButton(1), right);
-            m_MouseState.SetButtonState(PointerEventData.InputButton.Middle, StateForMouseButton(2), middle);
-            return m_MouseState;
+            m_mouse.SetButtonState(PointerEventData.InputButton.Left, StateForMouseButton(0), left);
+            m_mouse.SetButtonState(PointerEventData.InputButton.Right, StateForMouseButton(1), right);
+            m_mouse.SetButtonState(PointerEventData.InputButton.Middle, StateForMouseButton(2), middle);
+            return m_mouse;
         }
 
         protected void CopyFromTo(PointerEventData from, PointerEventData to)
@@ -130,8 +130,8 @@ namespace UnityEngine.EventSystems
         protected void ClearSelection()
         {
             var baseEventData = GetBaseEventData();
-            foreach (var pointer in m_PointerData.Values) HandlePointerExitAndEnter(pointer, null);
-            m_PointerData.Clear();
+            foreach (var pointer in m_pointers.Values) HandlePointerExitAndEnter(pointer, null);
+            m_pointers.Clear();
             eventSystem.SetSelectedGameObject(null, baseEventData);
         }
 

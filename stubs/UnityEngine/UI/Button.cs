@@ -10,14 +10,14 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
 
-        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        [SerializeField] ButtonClickedEvent m_onClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+        public ButtonClickedEvent onClick { get { return m_onClick; } set { m_onClick = value; } }
 
         void Press()
         {
             if (!IsActive() || !IsInteractable()) return;
-            m_OnClick.Invoke();
+            m_onClick.Invoke();
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)

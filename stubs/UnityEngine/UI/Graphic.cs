@@ -5,11 +5,11 @@ namespace UnityEngine.UI
 {
     public abstract class Graphic : UIBehaviour
     {
-        [SerializeField] protected Color m_Color = Color.white;
-        [SerializeField] bool m_RaycastTarget = true;
+        [SerializeField] protected Color m_color = Color.white;
+        [SerializeField] bool m_raycastTarget = true;
 
-        public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-        public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
+        public virtual Color color { get { return m_color; } set { m_color = value; } }
+        public virtual bool raycastTarget { get { return m_raycastTarget; } set { m_raycastTarget = value; } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 }

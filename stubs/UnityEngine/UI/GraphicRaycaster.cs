@@ -6,15 +6,15 @@ namespace UnityEngine.UI
 {
     public class GraphicRaycaster : UIBehaviour
     {
-        static readonly List<GraphicRaycaster> s_Active = new List<GraphicRaycaster>();
+        static readonly List<GraphicRaycaster> s_raycasters = new List<GraphicRaycaster>();
 
-        protected override void OnEnable() { base.OnEnable(); s_Active.Add(this); }
-        protected override void OnDisable() { s_Active.Remove(this); base.OnDisable(); }
+        protected override void OnEnable() { base.OnEnable(); s_raycasters.Add(this); }
+        protected override void OnDisable() { s_raycasters.Remove(this); base.OnDisable(); }
 
         // The hit of the first enabled raycaster that has one, or null.
         internal static GameObject RaycastAll(Vector2 point)
         {
-            foreach (var r in s_Active.ToArray())
+            foreach (var r in s_raycasters.ToArray())
             {
                 if (r == null || !r.IsActive()) continue;
                 var hit = r.Raycast(point);

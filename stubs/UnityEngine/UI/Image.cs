@@ -3,10 +3,10 @@ namespace UnityEngine.UI
 {
     public class Image : Graphic
     {
-        [SerializeField] Sprite m_Sprite;
-        [SerializeField] float m_FillAmount = 1f;
+        [SerializeField] Sprite m_sprite;
+        [SerializeField] float m_fill = 1f;
 
-        public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = value < 0f ? 0f : value > 1f ? 1f : value; } }
+        public Sprite sprite { get { return m_sprite; } set { m_sprite = value; } }
+        public float fillAmount { get { return m_fill; } set { m_fill = value < 0f ? 0f : value > 1f ? 1f : value; } }
     }
 }

@@ -5,25 +5,25 @@ namespace UnityEngine.UI
 {
     public class ScrollRect : UIBehaviour
     {
-        [SerializeField] RectTransform m_Content;
-        float m_VerticalNormalizedPosition = 1f;
+        [SerializeField] RectTransform m_content;
+        float m_scroll = 1f;
 
-        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
+        public RectTransform content { get { return m_content; } set { m_content = value; } }
 
         // 1 shows the top of the content, 0 the bottom: the content (anchored at the top of this
         // rect) is moved up by (1 - value) times the part of it that does not fit.
         public float verticalNormalizedPosition
         {
-            get { return m_VerticalNormalizedPosition; }
+            get { return m_scroll; }
             set
             {
-                m_VerticalNormalizedPosition = value;
+                m_scroll = value;
                 var view = transform as RectTransform;
-                if (m_Content == null) return;
-                float hidden = m_Content.rect.height - (view != null ? view.rect.height : 0f);
+                if (m_content == null) return;
+                float hidden = m_content.rect.height - (view != null ? view.rect.height : 0f);
                 if (hidden < 0f) hidden = 0f;
-                Vector2 p = m_Content.anchoredPosition;
-                m_Content.anchoredPosition = new Vector2(p.x, (1f - value) * hidden);
+                Vector2 p = m_content.anchoredPosition;
+                m_content.anchoredPosition = new Vector2(p.x, (1f - value) * hidden);
             }
         }
     }

@@ -8,30 +8,30 @@ namespace UnityEngine.UI
     {
         protected enum SelectionState { Normal, Highlighted, Pressed, Disabled }
 
-        [SerializeField] Navigation m_Navigation = Navigation.defaultNavigation;
-        [SerializeField] ColorBlock m_Colors = new ColorBlock { fadeDuration = 0.1f };
-        [SerializeField] bool m_Interactable = true;
+        [SerializeField] Navigation m_navigation = Navigation.defaultNavigation;
+        [SerializeField] ColorBlock m_colors = new ColorBlock { fadeDuration = 0.1f };
+        [SerializeField] bool m_interactable = true;
         // Runtime state, not copied by Instantiate.
         [NonSerialized] bool isPointerInside, isPointerDown, hasSelection;
 
-        public Navigation navigation { get { return m_Navigation; } set { m_Navigation = value; } }
-        public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
+        public Navigation navigation { get { return m_navigation; } set { m_navigation = value; } }
+        public ColorBlock colors { get { return m_colors; } set { m_colors = value; } }
 
         // Turning it off drops the selection from this object, as in Unity.
         public bool interactable
         {
-            get { return m_Interactable; }
+            get { return m_interactable; }
             set
             {
-                if (m_Interactable == value) return;
-                m_Interactable = value;
+                if (m_interactable == value) return;
+                m_interactable = value;
                 var es = EventSystem.current;
                 if (!value && es != null && es.currentSelectedGameObject == gameObject) es.SetSelectedGameObject(null);
                 DoStateTransition(currentSelectionState, false);
             }
         }
 
-        public virtual bool IsInteractable() { return m_Interactable; }
+        public virtual bool IsInteractable() { return m_interactable; }
 
         protected SelectionState currentSelectionState
         {
@@ -74,12 +74,12 @@ namespace UnityEngine.UI
         }
 
         // Only Explicit mode leads anywhere, by its links: there is no search for a neighbour.
-        public Selectable FindSelectableOnLeft() { return Find(m_Navigation.selectOnLeft); }
-        public Selectable FindSelectableOnRight() { return Find(m_Navigation.selectOnRight); }
-        public Selectable FindSelectableOnUp() { return Find(m_Navigation.selectOnUp); }
-        public Selectable FindSelectableOnDown() { return Find(m_Navigation.selectOnDown); }
+        public Selectable FindSelectableOnLeft() { return Find(m_navigation.selectOnLeft); }
+        public Selectable FindSelectableOnRight() { return Find(m_navigation.selectOnRight); }
+        public Selectable FindSelectableOnUp() { return Find(m_navigation.selectOnUp); }
+        public Selectable FindSelectableOnDown() { return Find(m_navigation.selectOnDown); }
 
-        Selectable Find(Selectable explicitTarget) { return m_Navigation.mode == Navigation.Mode.Explicit ? explicitTarget : null; }
+        Selectable Find(Selectable explicitTarget) { return m_navigation.mode == Navigation.Mode.Explicit ? explicitTarget : null; }
 
         void Navigate(AxisEventData eventData, Selectable sel)
         {
@@ -101,7 +101,7 @@ namespace UnityEngine.UI
         {
             if (eventData.button != PointerEventData.InputButton.Left) return;
             var es = EventSystem.current;
-            if (IsInteractable() && m_Navigation.mode != Navigation.Mode.None && es != null) es.SetSelectedGameObject(gameObject, eventData);
+            if (IsInteractable() && m_navigation.mode != Navigation.Mode.None && es != null) es.SetSelectedGameObject(gameObject, eventData);
             isPointerDown = true;
             Evaluate();
         }

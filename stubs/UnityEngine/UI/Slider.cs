@@ -12,26 +12,26 @@ namespace UnityEngine.UI
         public float minValue = 0f;
         public float maxValue = 1f;
         public bool wholeNumbers;
-        [SerializeField] float m_Value;
-        [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
-        [NonSerialized] bool m_Awake;
+        [SerializeField] float m_value;
+        [SerializeField] SliderEvent m_onValueChanged = new SliderEvent();
+        [NonSerialized] bool m_awoken;
 
-        public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public virtual float value { get { return wholeNumbers ? MathF.Round(m_Value) : m_Value; } set { Set(value, true); } }
+        public SliderEvent onValueChanged { get { return m_onValueChanged; } set { m_onValueChanged = value; } }
+        public virtual float value { get { return wholeNumbers ? MathF.Round(m_value) : m_value; } set { Set(value, true); } }
 
-        protected override void Awake() { base.Awake(); m_Awake = true; }
-        protected override void OnEnable() { base.OnEnable(); Set(m_Value, false); }
+        protected override void Awake() { base.Awake(); m_awoken = true; }
+        protected override void OnEnable() { base.OnEnable(); Set(m_value, false); }
 
         // Clamped (and rounded when wholeNumbers); onValueChanged only on a real change. Before
         // Awake (a view or scene being built) the value is stored as given, like a serialized one.
         protected virtual void Set(float input, bool sendCallback)
         {
-            if (!m_Awake) { m_Value = input; return; }
+            if (!m_awoken) { m_value = input; return; }
             float v = input < minValue ? minValue : input > maxValue ? maxValue : input;
             if (wholeNumbers) v = MathF.Round(v);
-            if (m_Value == v) return;
-            m_Value = v;
-            if (sendCallback) m_OnValueChanged.Invoke(v);
+            if (m_value == v) return;
+            m_value = v;
+            if (sendCallback) m_onValueChanged.Invoke(v);
         }
 
         // Left/right steps the value (1, or a tenth of the range) unless navigation leads somewhere

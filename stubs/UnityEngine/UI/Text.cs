@@ -3,9 +3,9 @@ namespace UnityEngine.UI
 {
     public class Text : Graphic
     {
-        [SerializeField] protected string m_Text = "";
+        [SerializeField] protected string m_text = "";
 
         // null is stored as "", as in Unity.
-        public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+        public virtual string text { get { return m_text; } set { m_text = value ?? ""; } }
     }
 }
