@@ -114,6 +114,20 @@ public class ControllerInputManager : Singleton<ControllerInputManager>
         return lastInputDevice;
     }
 
+    /// <summary>
+    /// The device used last is the gamepad's paired id, or Any while it is not paired.
+    /// </summary>
+    void GamepadUsed(InputDevice device)
+    {
+        lastInputFromKeyboard = false;
+        lastInputDevice = ControllerID.Any;
+        foreach (KeyValuePair<ControllerID, InputDevice> pair in playerControllerPairs) {
+            if (pair.Value == device) {
+                lastInputDevice = pair.Key;
+            }
+        }
+    }
+
     void Update()
     {
         if (initialized) {
@@ -126,24 +140,25 @@ public class ControllerInputManager : Singleton<ControllerInputManager>
             mousePosition = Input.mousePosition;
             if (keyboardControls.HasInputThisFrame) {
                 lastInputFromKeyboard = true;
+                lastInputDevice = ControllerID.KB;
             } else {
                 foreach (InputDevice device in InputManager.Devices) {
                     // Any gamepad activity switches to gamepad. continue only moves on to the next
                     // device.
                     if (device.AnyButton) { // get any button on updown on controller
-                        lastInputFromKeyboard = false;
+                        GamepadUsed(device);
                         continue;
                     }
                     if (device.Command) {// get any button on updown on controller (unity docs are confusing, cheak again before using)
-                        lastInputFromKeyboard = false;
+                        GamepadUsed(device);
                         continue;
                     }
                     if (device.RightStick.Vector.sqrMagnitude > 0) {
-                        lastInputFromKeyboard = false;
+                        GamepadUsed(device);
                         continue;
                     }
                     if (device.LeftStick.Vector.sqrMagnitude > 0) {
-                        lastInputFromKeyboard = false;
+                        GamepadUsed(device);
                         continue;
                     }
                 }

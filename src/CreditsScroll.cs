@@ -12,6 +12,7 @@ public class CreditsScroll : FullScreenMenu
     public ScrollRect scrollRect;
     public Image[] gods;
     int godPosition;
+    Vector2[] godSpots;
 
 
 
@@ -26,9 +27,15 @@ public class CreditsScroll : FullScreenMenu
         scrollRect.verticalNormalizedPosition = 1;
 
         //deactivate all gods
+        if (godSpots == null)
+        {
+            godSpots = System.Array.ConvertAll(gods, g => g.rectTransform.anchoredPosition);
+        }
         for(int i = 0; i < gods.Length; i++)
         {
             gods[i].gameObject.SetActive(false);
+            // A god left mid-slide goes back to its own spot.
+            gods[i].rectTransform.anchoredPosition = godSpots[i];
         }
         
 

@@ -11,6 +11,9 @@ protected override void Start() {
 
 public override void BackButtonPressed()
 {
+	if (hasControl == false) {
+		return;
+	}
 	Debug.Log("Back button pressed");
 	Singleton<MenuSystem>.instance.QuitGame();
 }

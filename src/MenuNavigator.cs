@@ -20,6 +20,11 @@ public class MenuNavigator : MonoBehaviour {
 	}
 
 	public void SwitchToCoopMenu() {
+		if(parentMenu.hasControl == false)
+		{
+			return;
+		}
+
 		// Set before switching so the setup menu opens in co-op mode.
 		Singleton<MultiplayerController>.instance.SetCooperativeMode(true);
 		Singleton<MenuSystem>.instance.SwitchToMenu(FullScreenMenus.multiplayerSetup);

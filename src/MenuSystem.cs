@@ -139,7 +139,7 @@ public class MenuSystem : Singleton<MenuSystem> {
         if ( menuSystemInputModule.inputMode != InputModule.InputMode.Buttons )
 		{
             InputDevice input = ControllerInputManager.instance.GetInputInstance(ControllerID.Any);
-            if (input.GetType().IsAssignableFrom(typeof(KeyboardDeviceInput)))
+            if (input is KeyboardDeviceInput)
             {
                 KeyboardDeviceInput keyboardInput = input as KeyboardDeviceInput;
                 if (keyboardInput.HasInputThisFrame)
@@ -488,6 +488,8 @@ public class MenuSystem : Singleton<MenuSystem> {
         {
             menu.GetComponent<RectTransform>().SetParent(mainCanvas.transform, false);
             menu.GetComponent<RectTransform>().SetAsLastSibling();
+            // Back from where a hide without a slide moved it.
+            menu.transform.localPosition = Vector3.zero;
 
             HighlightAnyButton(menu);
             menu.hasControl = true;

@@ -6,6 +6,7 @@ using UnityEngine.UI;
 
 public class MultiButton : Button { 
   public bool disableAllInteraction { get; set; }
+  bool showsDisabled;
 
   protected override void Awake() {
     base.Awake(); 
@@ -23,8 +24,8 @@ public class MultiButton : Button {
 
   /// <summary>
   /// In play mode a Normal request is dropped, so one player's deselect can't clear a highlight
-  /// another player set. A non-interactable button is always forced to Disabled. In edit mode every
-  /// state passes through.
+  /// another player set, unless it ends the Disabled look of a button made interactable again. A
+  /// non-interactable button is always forced to Disabled. In edit mode every state passes through.
   /// </summary>
   protected override void DoStateTransition(SelectionState state, bool instant) {
     if (Application.isPlaying) {
@@ -32,7 +33,8 @@ public class MultiButton : Button {
       if (!interactable && state != SelectionState.Disabled) { return; }
       if (!interactable) { state = SelectionState.Disabled; }
 
-      if (state == SelectionState.Normal) { return; }
+      if (state == SelectionState.Normal && !showsDisabled) { return; }
+      showsDisabled = state == SelectionState.Disabled;
       // Otherwise Allow highlights and select statesy
 
       base.DoStateTransition(state, instant);

@@ -100,6 +100,8 @@ public class OptionsMenu : FullScreenMenu {
     currentQualityPreset = OptionsModel.instance.customQuality ? "Custom" : OptionsModel.instance.currentQuality;
     targetQualityPreset = currentQualityPreset;
     qualityButtonText.text = targetQualityPreset;
+    // Changes left without Apply are dropped with their targets above.
+    resolutionDirty = fullscreenDirty = qualityDirty = false;
     UpdateApplyButton();
   }
 

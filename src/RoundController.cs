@@ -159,6 +159,8 @@ public class RoundController : MonoBehaviour {
 			// Shows 0 rather than a negative time.
 			playerUI.UpdateTimer (roundTime, 0f);
 			roundStateMachine.ChangeState (RoundState.EndRound);
+			// The lock-in check below would turn the inputs back on and empty the circle.
+			return;
 		}
 
 		//check for end round button press

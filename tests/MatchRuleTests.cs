@@ -95,4 +95,17 @@ public class MatchRuleTests
         Assert.All(Match.Controllers.SkipLast(1), c => Assert.Equal(RoundState.InRound, c.GetCurrentRoundState()));
         Match.Hold(false, holding);
     }
+
+    // Co-op time up with nobody holding A: the round ends with the inputs off and the circle full.
+    [Fact]
+    public void CoopTimeUpKeepsInputsOffAndTheCircleFull()
+    {
+        using var game = new Game();
+        Match.Players.SetCooperativeMode(true);
+        Match.StartLevel(LevelNames.Stonehenge, 1, "A", "B");
+        RoundController controller = Match.Controllers.Single();
+        Game.RunUntil(() => controller.GetCurrentRoundState() == RoundState.EndRound, "time up", 4000);
+        Assert.All(controller.currentRound.inputComponents, c => Assert.False(c.enabled));
+        Assert.Equal(1f, MenuSystem.instance.GetInGameUI(0).circleRadial.fillAmount);
+    }
 }

@@ -65,7 +65,10 @@ public class MenuTests
         At("multiplayerSetup");
         Back("main");
 
+        Game.Press(1, InputControlType.LeftStickUp);
         Input.SetMousePosition(new Vector3(400, 300, 0));
+        PlayerLoop.RunFrames(2);
+        InputManager.DetachDevice(Game.Pad(1));
         PlayerLoop.RunFrames(2);
         Assert.Null(Game.Selected);
         Assert.True(Cursor.visible);

@@ -172,9 +172,15 @@ public class RuleTests
         Assert.Same(Game.Pad(1), manager.GetInputInstance());
         Game.Press(KeyCode.W);
         Assert.Same(kb, manager.GetInputInstance());
+        Assert.Equal(ControllerID.KB, manager.GetLastInputDevice());
         Game.Pad(1).SetControl(InputControlType.LeftStickUp, 1f);
         PlayerLoop.RunFrame();
         Assert.Same(Game.Pad(1), manager.GetInputInstance());
+        Game.Pad(1).SetControl(InputControlType.Action1, 1f);
+        PlayerLoop.RunFrame();
+        Assert.Equal(ControllerID.P1, manager.LookForController());
+        PlayerLoop.RunFrame();
+        Assert.Equal(ControllerID.P1, manager.GetLastInputDevice());
     }
 
     [Fact]
