@@ -414,6 +414,8 @@ public class MatchTest
         {
             Assert.Equal(new[] { "A None", "B Winner's Crown" }, Match.ReadyUps().Select(m => m.playerNameText.text + " " + m.hatText.text));
             Assert.Equal(2, Match.Find<LevelDefinition>().Count());
+            MenuSystem.instance.GetScoreboard();
+            Assert.Single(MenuSystem.instance.mainCanvas.transform.Cast<Transform>(), t => t.name == "scoreboardPrefab(Clone)");
         }
         else
         {
