@@ -80,12 +80,17 @@ public class AudioController : MonoBehaviour {
 
     }
 
-    // Used to duck music
+    private Coroutine duckFade;
+
+    // Used to duck music. A new request stops the fade still running, so the latest one wins.
     public void ToggleMusicSFXDuck(bool engageDuck) {
+        if (duckFade != null)
+            StopCoroutine(duckFade);
+
         if (engageDuck)
-            StartCoroutine(FadeDuckIn());
+            duckFade = StartCoroutine(FadeDuckIn());
         else
-            StartCoroutine(FadeDuckOut());
+            duckFade = StartCoroutine(FadeDuckOut());
     }
 
     IEnumerator FadeDuckIn() {

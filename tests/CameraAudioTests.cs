@@ -89,6 +89,11 @@ public class CameraAudioTests
         Assert.InRange(Game.Mixer("DuckThreshold"), -29f, -1f);
         PlayerLoop.RunFrames(20);
         Assert.Equal((0f, -80f), (Game.Mixer("DuckThreshold"), Game.Mixer("DuckSend")));
+        Audio.ToggleMusicSFXDuck(false);
+        PlayerLoop.RunFrames(5);
+        Audio.ToggleMusicSFXDuck(true);
+        PlayerLoop.RunFrames(40);
+        Assert.Equal((-30f, 0f), (Game.Mixer("DuckThreshold"), Game.Mixer("DuckSend")));
     }
 
     [Fact]
