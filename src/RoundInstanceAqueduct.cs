@@ -58,8 +58,8 @@ public class RoundInstanceAqueduct : RoundInstance {
             posScore = Easing.Quadratic.Out(1f - (distanceMagnitude - nearDistance) / (farDistance - nearDistance)) * nearDistanceScoreThreshold;
         }
 
-        spinScore = 1f - Mathf.Min(spinDegreeMax / 2f, spinDegreeDistance) / spinDegreeMax / 2f;
-        tiltScore = 1f - Mathf.Min(tiltDegreeMax / 2f, tiltDegreeDistance) / tiltDegreeMax / 2f;
+        spinScore = 1f - Mathf.Min(spinDegreeMax / 2f, spinDegreeDistance) / (spinDegreeMax / 2f);
+        tiltScore = 1f - Mathf.Min(tiltDegreeMax / 2f, tiltDegreeDistance) / (tiltDegreeMax / 2f);
 
         float combinedRotationalValue = verticalHorizontalRotationSplit * tiltScore + (1f - verticalHorizontalRotationSplit) * spinScore;
 
