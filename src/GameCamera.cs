@@ -105,9 +105,11 @@ public class GameCamera : MonoBehaviour
 
         additionalOffset = roundInstance.override_additionalOffset;
 
-        // Start from the target values so zoom-out from an earlier round does not carry over.
+        // Start from the target values and the full orbit speed so zoom-out and the end-round
+        // slow-down from an earlier round do not carry over.
         angleUp = target_angleUp;
         cameraRetractedDistance = target_cameraRetractedDistance;
+        nearTargetRotSpeed = NEAR_TARGET_ROT_SPEED_MAX;
         
         trackedPushedObject = roundInstance.activePushedObject.GetObjectTrackedPosition();
         // A null list becomes empty, so the zoom and removal code can assume a list.
