@@ -20,9 +20,9 @@ public class RoundInstanceEIRaftAdventure : RoundInstanceEasterIsland
     {
         // Scoring ends the drift. The coroutine and the looping sound object are torn down before
         // the base score is taken.
+        StopAllCoroutines();
         if (raftMovmentSound != null)
         {
-            StopAllCoroutines();
             Destroy(raftMovmentSound.gameObject);
         }
 
