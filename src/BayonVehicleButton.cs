@@ -36,14 +36,14 @@ public class BayonVehicleButton : MonoBehaviour {
             if (!buttonPressed) {
                 // Coroutines started by name must be stopped by name. The opposite move is stopped
                 // so the two never drive the position together.
-                StopCoroutine("MoveButtonIn");
-                StartCoroutine("MoveButtonOut");
+                StopCoroutine("MoveButtonOut");
+                StartCoroutine("MoveButtonIn");
             }
             buttonPressed = true;
         } else {
             if (buttonPressed) {
-                StopCoroutine("MoveButtonOut");
-                StartCoroutine("MoveButtonIn");
+                StopCoroutine("MoveButtonIn");
+                StartCoroutine("MoveButtonOut");
             }
             buttonPressed = false;
         }

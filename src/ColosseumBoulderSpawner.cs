@@ -72,13 +72,20 @@ public class ColosseumBoulderSpawner : MonoBehaviour
 
             spawn.pivot.localRotation = Quaternion.Euler(Mathf.Lerp(120f, 0, percent) * Vector3.left);
 
-            boulder.transform.position = Vector3.Lerp(spawn.spwanStart.position, spawn.spawnEnd.position, percent);
-            boulder.transform.rotation = Quaternion.Lerp(spawn.spwanStart.rotation, spawn.spawnEnd.rotation, percent);
+            // A pusher or pushed body can shatter the boulder while it slides; the arm still closes.
+            if (boulder != null)
+            {
+                boulder.transform.position = Vector3.Lerp(spawn.spwanStart.position, spawn.spawnEnd.position, percent);
+                boulder.transform.rotation = Quaternion.Lerp(spawn.spwanStart.rotation, spawn.spawnEnd.rotation, percent);
+            }
             yield return null;
         }
 
-        boulder.transform.position = spawn.spawnEnd.position;
-        boulder.GetComponent<Rigidbody>().isKinematic = false;
+        if (boulder != null)
+        {
+            boulder.transform.position = spawn.spawnEnd.position;
+            boulder.GetComponent<Rigidbody>().isKinematic = false;
+        }
 
         // Waits one frame, then chains the next cycle. With spawnDelay at 0 both swings are
         // skipped and a boulder spawns every frame.

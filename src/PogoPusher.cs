@@ -29,6 +29,7 @@ public class PogoPusher : HumanoidPusher {
 	// Update is called once per frame
 	protected override void Update () {
 		base.Update();
+		float lastSine = Mathf.Sin(sineTimer);
 		// While touching nothing, the phase stops advancing once |sin| drops to 0.15. The bounce
 		// holds near the bottom until a Terrain or Pushed contact resumes it.
 		if (touchedTerrainCounts > 0 || Mathf.Abs(Mathf.Sin(sineTimer)) > 0.15f) {
@@ -41,9 +42,9 @@ public class PogoPusher : HumanoidPusher {
 		humanoidMover.UpdateSineTimer(sineTimer-0.1f);
 		pogoMover.UpdateSineTimer(sineTimer);
 
-        // The latch plays the effects once near each zero crossing. It rearms only after |sin|
-        // passes 0.9, so one play per half cycle.
-        if (canSproing && Mathf.Abs(Mathf.Sin(sineTimer)) < 0.05f)
+        // The latch plays the effects once at each zero crossing, also when a frame's step passes
+        // it by. It rearms only after |sin| passes 0.9, so one play per half cycle.
+        if (canSproing && (Mathf.Abs(Mathf.Sin(sineTimer)) < 0.05f || Mathf.Sin(sineTimer) * lastSine < 0))
         {
             foreach (ParticleSystem ps in sproingPS)
             {

@@ -65,6 +65,12 @@ public class HazardTests
         PlayerLoop.RunFrame();
         Assert.True(boulder == null);
         Assert.True(spawner.psPool.particleSystems[0].isPlaying);
+        PlayerLoop.RunFrames(32);
+        GameObject man = Obj("Man", null, Vector3.zero, "Pusher");
+        man.AddComponent<Rigidbody>();
+        Hit(spawner.garbageCan.GetComponentInChildren<BoulderScript>(), man); // shattered while sliding in
+        PlayerLoop.RunFrames(64);
+        Assert.NotNull(spawner.garbageCan.GetComponentInChildren<BoulderScript>());
         Assert.Empty(game.Problems);
     }
 

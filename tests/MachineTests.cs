@@ -10,8 +10,8 @@ public class MachineTests
     {
         BayonVehicleButton b = Add<BayonVehicleButton>(name, parent);
         b.button = Obj("Cap", b.transform);
-        b.inpos = Obj("In", b.transform).transform;
-        b.outpos = Obj("Out", b.transform, Vector3.down * 0.1f).transform;
+        b.inpos = Obj("In", b.transform, Vector3.down * 0.1f).transform;
+        b.outpos = Obj("Out", b.transform).transform;
         return b;
     }
 
@@ -59,8 +59,8 @@ public class MachineTests
         Assert.Equal(0.25f, Loop(SoundEnum.MotorLoop1).volume);
         Stand(10, v.forwardButton);
         Assert.True(v.forwardButton.buttonPressed);
-        Near(v.forwardButton.outpos.localPosition, v.forwardButton.button.transform.localPosition, 1e-4f);
-        Assert.Single(Heard(SoundEnum.PhysicalButtonOff));
+        Near(v.forwardButton.inpos.localPosition, v.forwardButton.button.transform.localPosition, 1e-4f);
+        Assert.Single(Heard(SoundEnum.PhysicalButtonOn));
         Assert.Equal(9 * 20f / 60f, body.velocity.z, 3);
         Assert.True(Dust(v, true, false, true, false));
         Assert.Equal(new[] { 0.5f, 0.5f, 0.5f }, new[] { SoundEnum.MotorLoop1, SoundEnum.TiltRockLoop, SoundEnum.MotorLoop2 }.Select(s => Loop(s).volume));
@@ -69,8 +69,8 @@ public class MachineTests
         Assert.True(Dust(v, false, true, true, false));
         PlayerLoop.RunFrames(10);
         Assert.False(v.leftButton.buttonPressed);
-        Near(v.leftButton.inpos.localPosition, v.leftButton.button.transform.localPosition, 1e-4f);
-        Assert.NotEmpty(Heard(SoundEnum.PhysicalButtonOn));
+        Near(v.leftButton.outpos.localPosition, v.leftButton.button.transform.localPosition, 1e-4f);
+        Assert.NotEmpty(Heard(SoundEnum.PhysicalButtonOff));
         Assert.True(Dust(v, false, false, false, false));
         Assert.Equal(0.25f, Loop(SoundEnum.MotorLoop1).volume);
         Assert.Empty(game.Problems);

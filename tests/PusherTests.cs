@@ -127,6 +127,10 @@ public class PusherTests
         Assert.False(p.sproingPS[0].isPlaying);
         PlayerLoop.RunFrames(16);
         Assert.True(p.sproingPS[0].isPlaying);
+        p.sproingPS[0].Stop();
+        p.cyclesPerSecond = 2f; // 0.21 rad a frame (one bounce a second at 30 fps) steps past the low point
+        PlayerLoop.RunFrames(15);
+        Assert.True(p.sproingPS[0].isPlaying);
         Assert.Empty(game.Problems);
     }
 
