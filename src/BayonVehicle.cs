@@ -508,7 +508,9 @@ public class BayonVehicle : MonoBehaviour {
             foreach (ParticleSystem ps in rightBackwardPS) {
                 ps.Stop();
             }
-            movementSound.volume = 0f;
+            if (movementSound != null) {
+                movementSound.volume = 0f;
+            }
         } else if (touchedTerrainCountsLastFrame == 0 && touchedTerrainCounts > 0) {
             stateLastFrame = 0;
         }

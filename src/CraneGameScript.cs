@@ -52,6 +52,10 @@ public class CraneGameScript : MonoBehaviour
 
         if (servoSound2 != null)
             Destroy(servoSound2.gameObject);
+
+        // Disabling stops a running dip, so the crane is raised and may dip again when enabled.
+        doingCraneDip = false;
+        dist = 0f;
     }
 
     private void Update()

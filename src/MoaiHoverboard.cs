@@ -76,7 +76,7 @@ public class MoaiHoverboard : Pushed {
                 forwardVariance = 0f;
             }
 
-			myRigidBody.AddForceAtPosition(speedVar * forwardVariance * Time.fixedDeltaTime * transform.forward, transform.position, ForceMode.Acceleration);
+			myRigidBody.AddForceAtPosition(speedVar * forwardVariance * Time.fixedDeltaTime * forward.normalized, transform.position, ForceMode.Acceleration);
             if (hoverboardSound != null) {
                 // Sound and dust saturate at one fifth of the thrust factor. For example, 0.1
                 // gives 0.5, and 0.2 (a 6° tilt) gives full.
@@ -89,6 +89,15 @@ public class MoaiHoverboard : Pushed {
                         // This gives 0 to 10 particles per second.
                         ps.emissionRate = forwardVariance * 10f;
                     }
+                }
+            }
+        } else if (hoverboardSound != null) {
+            // Off the terrain there is no thrust, so the motor and dust fall to their lows.
+            hoverboardSound.volume = hovervolLow;
+            hoverboardSound.pitch = hoverfreqLow;
+            foreach (ParticleSystem ps in dustPS) {
+                if (ps != null) {
+                    ps.emissionRate = 0f;
                 }
             }
         }

@@ -47,7 +47,6 @@ public class Watergun : MonoBehaviour {
 		if(Physics.Raycast(transform.position, transform.right, out hit, maxDistance)) {
 			targetTarget.transform.position = hit.point;
             if (hit.collider.gameObject.tag == "Pushed") {
-                // A hit on a non-Pushed object leaves this volume unchanged. Only a miss mutes it.
                 sprayedSound.volume = 0.15f;
 
                 // The body is taken from the collider's parent, so Pushed colliders must sit under
@@ -57,6 +56,8 @@ public class Watergun : MonoBehaviour {
                     // Acceleration ignores mass. force 100 at a 0.02 s step adds 2 per step.
                     otherBody.AddForceAtPosition(Time.fixedDeltaTime * force * transform.right, hit.point, ForceMode.Acceleration);
                 }
+            } else {
+                sprayedSound.volume = 0;
             }
         } else {
 			targetTarget.transform.position = transform.position + maxDistance * transform.right;

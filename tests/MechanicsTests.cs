@@ -26,7 +26,7 @@ public class MechanicsTests
         Assert.Equal(Vector3.zero, moai.myRigidBody.velocity);
         Hit(moai, Obj("Ground", null, Vector3.zero, "Terrain"));
         PlayerLoop.RunFrames(3);
-        Near(3 * 50f * 0.5f / 3600f * moai.transform.forward, moai.myRigidBody.velocity, 1e-4f);
+        Near(3 * 50f * 0.5f / 3600f * Vector3.forward, moai.myRigidBody.velocity, 1e-4f);
         Assert.Equal((1f, 2f, 10f), (motor.volume, motor.pitch, moai.dustPS[0].emissionRate));
         moai.myRigidBody.isKinematic = true;
         moai.transform.rotation = Quaternion.Euler(-15f, 0f, 0f);
