@@ -209,9 +209,10 @@ public class Pushed : MonoBehaviour
         if (collision.gameObject.tag == "Terrain")
         {
             // The counter tracks how many terrain colliders are touching at once. Only the first
-            // touch after leaving the ground plays the forced landing effect.
-            if (touchedTerrainCounts <= 0)
-                DoCollisionEffect(collision, playSoundOnTerrainReconnect);
+            // touch after leaving the ground plays the forced landing effect, where
+            // playSoundOnTerrainReconnect allows it.
+            if (touchedTerrainCounts <= 0 && playSoundOnTerrainReconnect)
+                DoCollisionEffect(collision, true);
                 
             touchedTerrainCounts++;
         }
