@@ -45,8 +45,7 @@ public class InGameUIBase : MonoBehaviour
         foreach (KeyValuePair<int, InGameReadyUp> entry in activeReadyMenus)
         {
             // An entry is null when its instantiated prefab has no InGameReadyUp component.
-            // GetComponent returns null in that case, for example slot 3 in the three-player
-            // layout.
+            // GetComponent returns null in that case.
             if (entry.Value != null)
             {
                 entry.Value.gameObject.SetActive(toggle);
@@ -274,11 +273,15 @@ public class InGameUIBase : MonoBehaviour
             newUI.SetScale(smallScale);
 
             yield return null;
-            // GetComponent returns null if threePeePrefab carries no InGameReadyUp. ToggleReadyUIs
-            // skips null entries for this reason.
+            // A threePeePrefab that carries no InGameReadyUp gets a DummyReady, so slot 3 is never
+            // null and the spare cell is destroyed with the other menus.
             newUIGO = Instantiate(threePeePrefab);
             newUIGO.transform.SetParent(verticalLayout2, false);
             newUI = newUIGO.GetComponent<InGameReadyUp>();
+            if (newUI == null)
+            {
+                newUI = newUIGO.AddComponent<DummyReady>();
+            }
             activeReadyMenus[3] = newUI;
         }
         else

@@ -48,7 +48,8 @@ public class MatchRuleTests
         Assert.Equal(unlocked, string.Join("|", popUps.Select(p => p.Substring(9))));
     }
 
-    // Ready-up cycling skips locked hats (Stonehenge has a star), offers the crown to the last winner outside co-op, skips held colours.
+    // Ready-up cycling skips locked hats (Stonehenge has a star), offers the crown to the last winner outside co-op, skips held colours;
+    // the three-player spare cell rebuilds even when it has no ready-up of its own.
     [Fact]
     public void HatsAndColoursCycleSkippingLockedHatsTheCrownAndTakenColours()
     {
@@ -66,6 +67,13 @@ public class MatchRuleTests
                 ui.GetNextHatID(HatID.laurel, a), ui.GetPrevHatID(HatID.NullHat, a), ui.GetPrevHatID(HatID.headband, a), ui.GetPrevHatID(HatID.headband, b) });
         Assert.Equal(new[] { TeamColor.Green, TeamColor.Yellow, TeamColor.Green, TeamColor.Yellow },
             new[] { ui.GetNextTeamColor(TeamColor.White), ui.GetNextTeamColor(TeamColor.Green), ui.GetNextTeamColor(TeamColor.Yellow), ui.GetPrevTeamColor(TeamColor.Green) });
+        // A spare cell without a ready-up (here the status panel): rebuilt twice, it is replaced and colours still cycle.
+        ui.threePeePrefab = ui.mainGameUIPrefab;
+        int cells = ui.verticalLayout2.childCount, problems = game.Problems.Count;
+        for (int i = 0; i < 2; i++) { ui.StartCoroutine(ui.CreateReadyUpMenus()); PlayerLoop.RunFrames(6); }
+        Assert.Equal(cells, ui.verticalLayout2.childCount);
+        Assert.Equal(new[] { TeamColor.Red, TeamColor.Yellow }, new[] { ui.GetNextTeamColor(TeamColor.White), ui.GetPrevTeamColor(TeamColor.White) });
+        Assert.Equal(problems, game.Problems.Count);
         Match.Players.SetCooperativeMode(true);
         Assert.Equal(HatID.headband, ui.GetNextHatID(HatID.NullHat, b));
     }
