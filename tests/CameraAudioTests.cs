@@ -22,7 +22,6 @@ public class CameraAudioTests
         return cam;
     }
 
-    // Job 25
     [Fact]
     public void ASoundPlaysItsClipOnATemporaryObjectUntilItEnds()
     {
@@ -161,7 +160,6 @@ public class CameraAudioTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 26
     [Fact]
     public void TheRoundCameraGlidesInThenFollowsThePushedObject()
     {

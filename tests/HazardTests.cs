@@ -3,10 +3,10 @@ using UnityEngine;
 using Xunit;
 using static Mech;
 
-// Jobs 32, 33: hazards, and the force helpers and cues of the levels.
+// Hazards, and the force helpers and cues of the levels.
 public class HazardTests
 {
-    // Job 32: the swinging axe clangs and throws sparks when it hits a pusher, at most once per half second.
+    // The swinging axe clangs and throws sparks when it hits a pusher, at most once per half second.
     [Fact]
     public void SwingingAxeHitsOncePerHalfSecond()
     {
@@ -29,7 +29,7 @@ public class HazardTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 32: the boulder spawner swings its arm, slides a new boulder into place and lets it roll; boulders reaching it are removed.
+    // The boulder spawner swings its arm, slides a new boulder into place and lets it roll; boulders reaching it are removed.
     [Fact]
     public void BoulderSpawnerRollsOutBouldersAndTakesThemBack()
     {
@@ -74,7 +74,7 @@ public class HazardTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 32: a boulder shatters with a crumble when a moving pusher or pushed body hits it, not on fixed or other bodies.
+    // A boulder shatters with a crumble when a moving pusher or pushed body hits it, not on fixed or other bodies.
     [Fact]
     public void BoulderShattersOnMovingPlayersOnly()
     {
@@ -94,7 +94,7 @@ public class HazardTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 32: the pyramid mummy rises when the pushed object comes near, walks at it, pushes for pushTime, backs off and vanishes.
+    // The pyramid mummy rises when the pushed object comes near, walks at it, pushes for pushTime, backs off and vanishes.
     [Fact]
     public void MummyRisesPushesAndVanishes()
     {
@@ -133,7 +133,7 @@ public class HazardTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 32: the water gun sprays along its right, marking where it hits and pushing a pushed body there.
+    // The water gun sprays along its right, marking where it hits and pushing a pushed body there.
     [Fact]
     public void WaterGunPushesThePushedItHits()
     {
@@ -154,7 +154,7 @@ public class HazardTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 32: a plinko pin wobbles and bounces louder the harder it is hit.
+    // A plinko pin wobbles and bounces louder the harder it is hit.
     [Fact]
     public void PlinkoPinBouncesByImpact()
     {
@@ -171,7 +171,7 @@ public class HazardTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 33: upward forces lift a body; the hoverboard's only when it is tipped (full at 60 degrees).
+    // Upward forces lift a body; the hoverboard's only when it is tipped (full at 60 degrees).
     [Theory]
     [InlineData(false, 0f, 1f)]
     [InlineData(true, 0f, 0f)]
@@ -188,7 +188,7 @@ public class HazardTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 33: the speed limit caps horizontal speed, keeping the fall, or the whole speed with limitY.
+    // The speed limit caps horizontal speed, keeping the fall, or the whole speed with limitY.
     [Theory]
     [InlineData(false, 120f, -50f, 160f, 60f, -50f, 80f)]
     [InlineData(false, 0f, -200f, 0f, 0f, -200f, 0f)]
@@ -204,7 +204,7 @@ public class HazardTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 33: the guide triangle fades out as the pushed object gets farther ahead of it.
+    // The guide triangle fades out as the pushed object gets farther ahead of it.
     [Theory]
     [InlineData(1f, 1f)]
     [InlineData(8.5f, 0.5f)]
@@ -220,7 +220,7 @@ public class HazardTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 33: fireworks go off, once, when the pushed object enters their trigger.
+    // Fireworks go off, once, when the pushed object enters their trigger.
     [Fact]
     public void FireworksFireOnceForThePushed()
     {
@@ -239,7 +239,7 @@ public class HazardTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 33: an auto-destroy object stops its particles after its time, goes once they have died out and leaves its remains behind.
+    // An auto-destroy object stops its particles after its time, goes once they have died out and leaves its remains behind.
     [Fact]
     public void AutoDestroyWaitsForParticlesThenLeavesRemains()
     {

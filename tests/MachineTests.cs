@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Mech;
 
-// Job 30: the machines players drive by standing on floor buttons or pulling a plunger.
+// The machines players drive by standing on floor buttons or pulling a plunger.
 public class MachineTests
 {
     static BayonVehicleButton Button(string name, Transform parent)
@@ -47,7 +47,7 @@ public class MachineTests
         (v.leftForwardPS[0].isPlaying, v.leftBackwardPS[0].isPlaying, v.rightForwardPS[0].isPlaying, v.rightBackwardPS[0].isPlaying)
         == (leftForward, leftBack, rightForward, rightBack);
 
-    // Job 30: standing on the vehicle's floor buttons presses them in; forward drives it, left turns it, with dust and motor.
+    // Standing on the vehicle's floor buttons presses them in; forward drives it, left turns it, with dust and motor.
     [Fact]
     public void VehicleDrivesFromItsFloorButtons()
     {
@@ -76,7 +76,7 @@ public class MachineTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 30: with the jump motor the vehicle has no drive in the air; on the ground its speed ramps up to moveSpeed.
+    // With the jump motor the vehicle has no drive in the air; on the ground its speed ramps up to moveSpeed.
     [Fact]
     public void JumpMotorDrivesOnlyOnTheGround()
     {
@@ -99,7 +99,7 @@ public class MachineTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 30: the crane moves on its buttons within bounds, its bars and ball following; the down button dips it and brings it back.
+    // The crane moves on its buttons within bounds, its bars and ball following; the down button dips it and brings it back.
     [Fact]
     public void CraneMovesWithinBoundsAndDips()
     {
@@ -133,7 +133,7 @@ public class MachineTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 30: the plunger guy pulls the plunger back with the piece; pushing up past 3 units launches the piece.
+    // The plunger guy pulls the plunger back with the piece; pushing up past 3 units launches the piece.
     [Fact]
     public void PlungerLaunchesThePieceByItsPull()
     {

@@ -124,7 +124,7 @@ public static class Match
 
 public class MatchTest
 {
-    // Job 12: single player from EnterLevel (name registered, ready-up) through ten rounds to the end screen.
+    // Single player from EnterLevel (name registered, ready-up) through ten rounds to the end screen.
     [Fact]
     public void SinglePlayerPlaysTenRoundsToTheEndScreen()
     {
@@ -145,7 +145,7 @@ public class MatchTest
         Assert.Empty(game.Problems);
     }
 
-    // Job 13: split-screen versus, 2-4 players joined in the menus: a level copy, viewport and round controller each.
+    // Split-screen versus, 2-4 players joined in the menus: a level copy, viewport and round controller each.
     [Theory]
     [InlineData("AB", "0 0 0.5 1|0.5 0 0.5 1")]
     [InlineData("ABC", "0 0.5 0.5 0.5|0.5 0.5 0.5 0.5|0 0 0.5 0.5")]
@@ -173,7 +173,7 @@ public class MatchTest
         Assert.Empty(game.Problems);
     }
 
-    // Job 14: co-op, 2-4 players joined in the menus: one level and controller, co-op pusher rules, shared lock-in, co-op table.
+    // Co-op, 2-4 players joined in the menus: one level and controller, co-op pusher rules, shared lock-in, co-op table.
     [Theory]
     [InlineData("AB", "B & A")]
     [InlineData("ABC", "C, B & A")]
@@ -206,7 +206,7 @@ public class MatchTest
     static string Look(HumanoidPusher h) => h.animator.hat.name.Replace("MF_character_woman01_prop_", "").Replace("(Clone)", "")
         + " " + h.animator.characterMesh.material.GetTexture("_DetailAlbedoMap").name;
 
-    // Job 15: ready-up on keyboard and pad: hats skip locked ones, colours skip taken ones, the characters follow; Ready.
+    // Ready-up on keyboard and pad: hats skip locked ones, colours skip taken ones, the characters follow; Ready.
     [Fact]
     public void ReadyUpCyclesHatsAndColoursOnTheCharacters()
     {
@@ -239,7 +239,7 @@ public class MatchTest
         Assert.Empty(game.Problems);
     }
 
-    // Job 16: a round: intro with inputs off, timer with beeps; time up, lock-in or contact ends it, freezing and orbiting.
+    // A round: intro with inputs off, timer with beeps; time up, lock-in or contact ends it, freezing and orbiting.
     [Fact]
     public void RoundsEndOnTimeOnLockInOrOnContact()
     {
@@ -294,7 +294,7 @@ public class MatchTest
         Assert.Empty(game.Problems);
     }
 
-    // Job 17: round scores rounded up (84.25 -> 8.5) on the judges, scoreboard cards and totals, trophies to leaders, Continue.
+    // Round scores rounded up (84.25 -> 8.5) on the judges, scoreboard cards and totals, trophies to leaders, Continue.
     [Fact]
     public void ScoreboardShowsRoundScoresTotalsAndTrophies()
     {
@@ -317,7 +317,7 @@ public class MatchTest
         Assert.Empty(game.Problems);
     }
 
-    // Job 18: end screen: ranking (tie: later player first), top ten, stars, unlock pop-ups, Steam, winner, saved, no pause; Continue.
+    // End screen: ranking (tie: later player first), top ten, stars, unlock pop-ups, Steam, winner, saved, no pause; Continue.
     [Fact]
     public void EndGameRanksUnlocksUploadsAndSaves()
     {
@@ -354,7 +354,7 @@ public class MatchTest
         Assert.Equal(new[] { "B 1000" }.Concat(Enumerable.Repeat("OLD 700", 9)), aqueduct.highScores.Select(h => h.name + " " + h.score));
     }
 
-    // Job 19: Escape or a pad's Command pauses (time stops), Escape or Resume resumes; refused while loading and in ready-up.
+    // Escape or a pad's Command pauses (time stops), Escape or Resume resumes; refused while loading and in ready-up.
     [Fact]
     public void PauseStopsTheRoundUntilResumed()
     {
@@ -393,7 +393,7 @@ public class MatchTest
         Assert.Empty(game.Problems);
     }
 
-    // Job 20: after the game: Retry (tie winner crowned), Player set-up and Level select keep the players, Main menu clears them
+    // After the game: Retry (tie winner crowned), Player set-up and Level select keep the players, Main menu clears them
     // and frees their devices to join again.
     [Theory]
     [InlineData("AB", 0, null)]

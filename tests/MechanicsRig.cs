@@ -1,4 +1,4 @@
-// Test helper for the level mechanics (jobs 28-34): small scenes built as a level's scene holds
+// Test helper for the level mechanics: small scenes built as a level's scene holds
 // them, the sounds that play, and a match on LevelScene's level up to its first round.
 using System;
 using System.Collections.Generic;

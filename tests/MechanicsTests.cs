@@ -3,10 +3,10 @@ using UnityEngine;
 using Xunit;
 using static Mech;
 
-// Jobs 29, 31-33: the level pieces that act on physics messages and time.
+// The level pieces that act on physics messages and time.
 public class MechanicsTests
 {
-    // Job 29: the Moai hoverboard drives itself forward only on the ground and tipped nose-down, its motor and dust following the thrust.
+    // The Moai hoverboard drives itself forward only on the ground and tipped nose-down, its motor and dust following the thrust.
     [Fact]
     public void MoaiHoverboardThrustsWhenGroundedAndTipped()
     {
@@ -51,7 +51,7 @@ public class MechanicsTests
         return t;
     });
 
-    // Job 31: the first pusher or pushed object onto the tip platform tips its rock over to the target pose, with rumble and dust.
+    // The first pusher or pushed object onto the tip platform tips its rock over to the target pose, with rumble and dust.
     [Fact]
     public void TipPlatformTipsOnceOnFirstEntry()
     {
@@ -75,7 +75,7 @@ public class MechanicsTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 31: weight standing on one side of the tip platform swings its target around, braking hard when the weight changes side.
+    // Weight standing on one side of the tip platform swings its target around, braking hard when the weight changes side.
     [Fact]
     public void TipPlatformTargetSwingsTowardTheWeight()
     {
@@ -93,7 +93,7 @@ public class MechanicsTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 31: a glider slides toward its target, banks and drifts with the pushers' side and hands over to physics when the round's pushed object freezes.
+    // A glider slides toward its target, banks and drifts with the pushers' side and hands over to physics when the round's pushed object freezes.
     [Fact]
     public void GliderBanksWithPushersAndLetsGoAtFreeze()
     {
@@ -125,7 +125,7 @@ public class MechanicsTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 31: a tornado trap tears off a glider wing piece that flies into it.
+    // A tornado trap tears off a glider wing piece that flies into it.
     [Fact]
     public void TornadoTrapBreaksOffWingPieces()
     {
@@ -148,7 +148,7 @@ public class MechanicsTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 31: the stepper moves its body out and back with pauses, its servo running while it moves.
+    // The stepper moves its body out and back with pauses, its servo running while it moves.
     [Fact]
     public void StepperMovesOutAndBack()
     {
@@ -175,7 +175,7 @@ public class MechanicsTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 31: the groundhog bumper hides below, warns with dirt, pops up, punches a pusher that hits it (once per half second) and sinks.
+    // The groundhog bumper hides below, warns with dirt, pops up, punches a pusher that hits it (once per half second) and sinks.
     [Fact]
     public void GroundhogBumperPopsUpAndPunches()
     {
@@ -210,7 +210,7 @@ public class MechanicsTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 31: a tippy piece touching the ground breaks loose as a solid body and is cleared with its garbage can.
+    // A tippy piece touching the ground breaks loose as a solid body and is cleared with its garbage can.
     [Fact]
     public void TippyPieceBreaksLooseOnTheGround()
     {
@@ -241,7 +241,7 @@ public class MechanicsTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 31: a tornado spins up and out around its centre, then starts over with fresh particles.
+    // A tornado spins up and out around its centre, then starts over with fresh particles.
     [Fact]
     public void TornadoSpinsUpAndStartsOver()
     {
@@ -264,7 +264,7 @@ public class MechanicsTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 31: a conveyor belt scrolls its texture and carries loose bodies on it, not fixed ones.
+    // A conveyor belt scrolls its texture and carries loose bodies on it, not fixed ones.
     [Fact]
     public void ConveyorCarriesLooseBodies()
     {

@@ -37,7 +37,6 @@ public class MenuTests
     static int Clicks() => Object.FindObjectsOfType<AudioSource>().Count(s => s.isPlaying && s.clip != null && s.clip.name.EndsWith(nameof(SoundEnum.MenuSelectionClickSmall)));
 
 
-    // Job 1
     [Fact]
     public void KeysPadsMouseAndF12DriveTheMenus()
     {
@@ -83,7 +82,6 @@ public class MenuTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 2
     [Fact]
     public void EachMainMenuButtonOpensItsScreenAndBackReturns()
     {
@@ -121,7 +119,6 @@ public class MenuTests
         At("multiplayerSetup");
     }
 
-    // Job 3
     [Fact]
     public void CoopSetUpStartsWithTwoPlayersAndBackAsksToDeleteThem()
     {
@@ -154,7 +151,6 @@ public class MenuTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 4
     [Fact]
     public void APadJoinsTypesItsNameOnScreenAndTheListShowsIt()
     {
@@ -193,7 +189,6 @@ public class MenuTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 5
     [Fact]
     public void LevelSelectShowsLevelsByStarsAndRefusesLockedOnes()
     {
@@ -219,7 +214,6 @@ public class MenuTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 6
     [Fact]
     public void TheSinglePlayerNameChangesAndSurvivesARestart()
     {
@@ -242,7 +236,6 @@ public class MenuTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 7
     [Fact]
     public void LevelDetailShowsScoresStarsHatsFriendsAndPlayStartsTheLevel()
     {
@@ -270,7 +263,6 @@ public class MenuTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 8
     [Fact]
     public void OptionsSetVolumesAtOnceDisplayOnApplyAndSaveOnBack()
     {
@@ -311,7 +303,6 @@ public class MenuTests
         Assert.False(OptionsModel.instance.fullScreenMode);
     }
 
-    // Job 9
     [Fact]
     public void AdvancedOptionsApplyStagedSettingsToggleOthersAtOnceAndSave()
     {
@@ -344,7 +335,6 @@ public class MenuTests
         Assert.Equal((62f, false, true), (OptionsModel.instance.fovSetting, OptionsModel.instance.drawTerrainDetails, OptionsModel.instance.customQuality));
     }
 
-    // Job 10
     [Fact]
     public void CreditsDarkenScrollAndSlideTheGodsInTurn()
     {
@@ -371,7 +361,6 @@ public class MenuTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 11
     [Fact]
     public void QuitAsksFirstCancelClosesAndQuitEndsTheProgram()
     {

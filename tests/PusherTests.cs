@@ -15,7 +15,7 @@ public class PusherTests
         return p;
     }
 
-    // Job 28: the keyboard's WASD move a pusher along the camera's facing, and it turns to face its way.
+    // The keyboard's WASD move a pusher along the camera's facing, and it turns to face its way.
     [Fact]
     public void KeysMovePusherAlongTheCameraFacing()
     {
@@ -29,7 +29,7 @@ public class PusherTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 28: a force-driven pusher on a pad's right stick is pushed with slope help, and only its model turns (inverted).
+    // A force-driven pusher on a pad's right stick is pushed with slope help, and only its model turns (inverted).
     [Fact]
     public void PadRightStickPushesForceDrivenPusher()
     {
@@ -45,7 +45,7 @@ public class PusherTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 28: the hoverboard's motor loop rises with speed and is removed with the board.
+    // The hoverboard's motor loop rises with speed and is removed with the board.
     [Fact]
     public void HoverboardMotorFollowsSpeed()
     {
@@ -62,7 +62,7 @@ public class PusherTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 28: jet boots sit on their attach points; the jet is loud and the board turns while moving.
+    // Jet boots sit on their attach points; the jet is loud and the board turns while moving.
     [Fact]
     public void JetBootsRoarWhileMoving()
     {
@@ -87,7 +87,7 @@ public class PusherTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 28: the ball rider rolls its ball as it is pushed, and a hard knock by another pusher wobbles it.
+    // The ball rider rolls its ball as it is pushed, and a hard knock by another pusher wobbles it.
     [Fact]
     public void BallRiderRollsAndWobbles()
     {
@@ -104,7 +104,7 @@ public class PusherTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 28: the pogo bounces only while grounded and sproings (dust and spring sound) at each low point.
+    // The pogo bounces only while grounded and sproings (dust and spring sound) at each low point.
     [Fact]
     public void PogoBouncesOnTheGroundAndSproings()
     {
@@ -134,7 +134,7 @@ public class PusherTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 28: a puller on a rope walks sideways but keeps facing away from its anchor.
+    // A puller on a rope walks sideways but keeps facing away from its anchor.
     [Fact]
     public void PullerFacesAwayFromItsAnchor()
     {
@@ -151,7 +151,7 @@ public class PusherTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 28: the spring-fixed puller is drawn toward its anchor, harder the farther it is.
+    // The spring-fixed puller is drawn toward its anchor, harder the farther it is.
     [Fact]
     public void SpringFixedPullerIsDrawnToItsAnchor()
     {
@@ -167,7 +167,7 @@ public class PusherTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 28: the helicopter man hovers up gently when idle and climbs with a faster rotor and the other loop when flown.
+    // The helicopter man hovers up gently when idle and climbs with a faster rotor and the other loop when flown.
     [Fact]
     public void HelicopterLiftsAndSwapsRotorLoops()
     {
@@ -186,7 +186,7 @@ public class PusherTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 28: a character-controller pusher walks by its controller and always steps down by gravity.
+    // A character-controller pusher walks by its controller and always steps down by gravity.
     [Fact]
     public void CharacterControllerWalksAndFalls()
     {
@@ -201,7 +201,7 @@ public class PusherTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 28: the pinball bumper slides only sideways and bounces a ball that hits it away, with a bounce and a wobble.
+    // The pinball bumper slides only sideways and bounces a ball that hits it away, with a bounce and a wobble.
     [Fact]
     public void PinballBumperSlidesSidewaysAndBounces()
     {
@@ -221,7 +221,7 @@ public class PusherTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 28: the plunger guy moves only along the camera's facing and never turns.
+    // The plunger guy moves only along the camera's facing and never turns.
     [Fact]
     public void PlungerGuyMovesOnlyForward()
     {
@@ -235,7 +235,7 @@ public class PusherTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 28: the vehicle rider walks on the turned deck and stays within its edges.
+    // The vehicle rider walks on the turned deck and stays within its edges.
     [Fact]
     public void VehicleRiderStaysOnTheDeck()
     {
@@ -254,7 +254,7 @@ public class PusherTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 28: a water-gun man duplicated for a second co-op player goes to his own gun, which joins the round.
+    // A water-gun man duplicated for a second co-op player goes to his own gun, which joins the round.
     [Fact]
     public void CoopCopyOfWaterGunManTakesTheBackupGun()
     {
@@ -286,7 +286,7 @@ public class PusherTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 28: hits on a pushed object sound by speed (above 4), at most once per cool-down.
+    // Hits on a pushed object sound by speed (above 4), at most once per cool-down.
     [Fact]
     public void PusherHitsSoundAboveSpeedOncePerCoolDown()
     {

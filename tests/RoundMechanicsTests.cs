@@ -6,7 +6,7 @@ using static Mech;
 // The mechanics that need a running round of a match (LevelScene's level, single player on the keyboard).
 public class RoundMechanicsTests
 {
-    // Job 28: the hat, team colour and skin chosen at ready-up dress the round's pushers; the left pusher's hat is off in even rounds.
+    // The hat, team colour and skin chosen at ready-up dress the round's pushers; the left pusher's hat is off in even rounds.
     [Fact]
     public void ReadyUpChoicesDressTheRoundPushers()
     {
@@ -25,7 +25,7 @@ public class RoundMechanicsTests
         Assert.Empty(game.Problems);
     }
 
-    // Jobs 28, 29: from round 2 the movement hint shows after 5 s without stick input, the lock hint after 5 s of a still pushed object near its target.
+    // From round 2 the movement hint shows after 5 s without stick input, the lock hint after 5 s of a still pushed object near its target.
     [Fact]
     public void IdleHintsAppearFromRoundTwo()
     {
@@ -46,7 +46,7 @@ public class RoundMechanicsTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 29: the pushed object thuds on landing, scrapes by speed on the ground, throws dust on hard hits, and freezing on contact ends the round.
+    // The pushed object thuds on landing, scrapes by speed on the ground, throws dust on hard hits, and freezing on contact ends the round.
     [Fact]
     public void PushedSoundsDustAndFreezeOnContact()
     {
@@ -74,7 +74,7 @@ public class RoundMechanicsTests
         Assert.Empty(game.Problems);
     }
 
-    // Jobs 32, 31: a kill collider, a kill trigger and a glider's tornado trap put a pusher out of play; the tornado throws it up.
+    // A kill collider, a kill trigger and a glider's tornado trap put a pusher out of play; the tornado throws it up.
     [Theory]
     [InlineData(typeof(PusherKillerCollider))]
     [InlineData(typeof(PusherKillerTrigger))]
@@ -101,7 +101,7 @@ public class RoundMechanicsTests
         Assert.Empty(game.Problems);
     }
 
-    // Job 34: round 1 shows the movement, push and lock hints; each fades away once its player has done it.
+    // Round 1 shows the movement, push and lock hints; each fades away once its player has done it.
     [Fact]
     public void TutorialsShowThenHideOnceDone()
     {

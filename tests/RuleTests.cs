@@ -10,7 +10,6 @@ public class RuleTests
 {
     static LevelInfo Level(LevelNames level) => LevelModel.instance.allLevelInfo[level];
 
-    // Job 21
     [Fact]
     public void StarsUnlockLevelsInThresholdOrder()
     {
@@ -51,7 +50,6 @@ public class RuleTests
         Assert.Equal(new[] { 990, 310 }, info.coopHighScores.Select(h => h.score));
     }
 
-    // Job 22
     [Fact]
     public void HatPictureTakerTakesOnePicturePerHatOnP()
     {
@@ -103,7 +101,6 @@ public class RuleTests
         Assert.Equal("None", Hat.GetHatName(HatID.NullHat));
     }
 
-    // Job 23
     [Fact]
     public void ProgressNameAndOptionsComeBackAfterARestart()
     {
@@ -145,7 +142,6 @@ public class RuleTests
         Assert.Equal(second.Problems.Count(p => p.StartsWith("Could not read")), second.Problems.Count);
     }
 
-    // Job 24
     [Fact]
     public void KeyboardActsAsAGamepadUntilAPadIsUsed()
     {

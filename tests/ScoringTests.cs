@@ -21,7 +21,6 @@ public class ScoringTests
         return Object.FindObjectsOfType<LevelDefinition>().Single().GetRoundInstance(0);
     }
 
-    // Job 27
     [Fact]
     public void PushingTheTempleOntoItsMarkScoresTen()
     {
