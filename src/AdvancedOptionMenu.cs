@@ -314,8 +314,8 @@ public class AdvancedOptionMenu : FullScreenMenu
     public void AnisotropicFilteringButtonPressed()
     {
         // Also applied immediately; the returned bool is the new anisotropic filtering state.
-        bool isTerrainDetail = OptionsModel.instance.ToggleAnistropicFiltering();
-        if (isTerrainDetail)
+        bool isAnisotropicFiltering = OptionsModel.instance.ToggleAnistropicFiltering();
+        if (isAnisotropicFiltering)
         {
             anistropicFilteringCheckMark.SetActive(true);
             anistropicFilteringCross.SetActive(false);
