@@ -296,8 +296,8 @@ public class MenuSystem : Singleton<MenuSystem> {
     {
         if( activeBackground == null )
         {
-            GameObject gameObject = Instantiate(Resources.Load("Menus/menuBackgroundPrefab")) as GameObject;
-            activeBackground = gameObject.GetComponent<MenuBackground>();
+            GameObject backgroundObject = Instantiate(Resources.Load("Menus/menuBackgroundPrefab")) as GameObject;
+            activeBackground = backgroundObject.GetComponent<MenuBackground>();
 
             activeBackground.gameObject.GetComponent<RectTransform>().SetParent(mainCanvas.transform, false);
             // First sibling draws the background behind every other child of the canvas.
@@ -935,14 +935,14 @@ public class MenuSystem : Singleton<MenuSystem> {
         }
         ResourceRequest request = Resources.LoadAsync("Menus/InGameUIBase");
         yield return request;
-        GameObject scoreboardGO = Instantiate(request.asset as GameObject) as GameObject;
+        GameObject inGameUIGO = Instantiate(request.asset as GameObject) as GameObject;
 
-        scoreboardGO.transform.SetParent(mainCanvas.transform, false);
+        inGameUIGO.transform.SetParent(mainCanvas.transform, false);
         // As first sibling, the in-game UI is drawn beneath every current child of the canvas, the
         // background included.
-        scoreboardGO.transform.SetAsFirstSibling();
+        inGameUIGO.transform.SetAsFirstSibling();
 
-        activeInGameUIBase = scoreboardGO.GetComponent<InGameUIBase>();
+        activeInGameUIBase = inGameUIGO.GetComponent<InGameUIBase>();
 
         yield return StartCoroutine( activeInGameUIBase.Initialize(levelDefinition) );
     }
