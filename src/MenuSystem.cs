@@ -380,7 +380,7 @@ public class MenuSystem : Singleton<MenuSystem> {
         FullScreenMenu nextFSM = null;
         if(activeMenus.ContainsKey(nextMenu) && activeMenus[nextMenu] != null )
         {
-            nextFSM = activeMenus[nextMenu] as FullScreenMenu;
+            nextFSM = activeMenus[nextMenu];
         }
         else
         {
@@ -567,18 +567,14 @@ public class MenuSystem : Singleton<MenuSystem> {
             GameObject newMenu = Instantiate<GameObject>(resourceMenu);
             newMenu.GetComponent<RectTransform>().SetParent(mainCanvas.transform, false);
 
-            FullScreenMenu page = newMenu.GetComponent<FullScreenMenu>();
-
-            return page;
+            return newMenu.GetComponent<FullScreenMenu>();
         }
         else
         {
             //create something if done badly
             GameObject badMenu = new GameObject("dummy " + menu + " menu");
             badMenu.AddComponent<RectTransform>().SetParent(mainCanvas.transform, false);
-            FullScreenMenu menuPage = badMenu.AddComponent<FullScreenMenu>();
-
-            return menuPage;
+            return badMenu.AddComponent<FullScreenMenu>();
         }
     }
 
@@ -801,7 +797,7 @@ public class MenuSystem : Singleton<MenuSystem> {
         popUpMenu.OnHide();
 
         //get previous active menu from history
-        activeMenu = activeMenus[fullScreenHistory[fullScreenHistoryPosition]] as Menu;
+        activeMenu = activeMenus[fullScreenHistory[fullScreenHistoryPosition]];
         // Control is restored on the next frame. For the rest of this frame neither the pop-up nor
         // the menu beneath it has control.
         StartCoroutine(WaitAFrameToReturnControl());
@@ -935,7 +931,7 @@ public class MenuSystem : Singleton<MenuSystem> {
         }
         ResourceRequest request = Resources.LoadAsync("Menus/InGameUIBase");
         yield return request;
-        GameObject inGameUIGO = Instantiate(request.asset as GameObject) as GameObject;
+        GameObject inGameUIGO = Instantiate(request.asset as GameObject);
 
         inGameUIGO.transform.SetParent(mainCanvas.transform, false);
         // As first sibling, the in-game UI is drawn beneath every current child of the canvas, the
