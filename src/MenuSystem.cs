@@ -848,7 +848,7 @@ public class MenuSystem : Singleton<MenuSystem> {
 			MultiplayerMenu multiplayerMenu = activeMenus[ FullScreenMenus.multiplayerSetup ] as MultiplayerMenu;
 			if( multiplayerMenu != null )
 			{
-				multiplayerMenu.RefreshMutliplayerMenu();
+				multiplayerMenu.RefreshMultiplayerMenu();
 			}
         }
     }

@@ -36,7 +36,7 @@ public class MultiplayerMenu : FullScreenMenu
         if (Singleton<MultiplayerController>.instance.GetRegisteredPlayerCount() < 2){
             Singleton<MultiplayerController>.instance.ClearData();
         }
-        RefreshMutliplayerMenu();
+        RefreshMultiplayerMenu();
     }
 
     public override void OnActivate()
@@ -99,14 +99,14 @@ public class MultiplayerMenu : FullScreenMenu
         Singleton<MenuSystem>.instance.GoBackMenu();
         Singleton<MultiplayerController>.instance.ClearData();
         Singleton<ControllerInputManager>.instance.ClearControllerPairs();
-        RefreshMutliplayerMenu();
+        RefreshMultiplayerMenu();
     }
 
     /// <summary>
     /// Zero or one player disables Start, four disables Add, and two or three enable both. Up/down
     /// navigation is rewired so it cycles through only the enabled buttons and Back.
     /// </summary>
-    public void RefreshMutliplayerMenu(){
+    public void RefreshMultiplayerMenu(){
         
         if (Singleton<MultiplayerController>.instance.GetRegisteredPlayerCount() <= 1){
             // can't start game with just one player so don't let them join
