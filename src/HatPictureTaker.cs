@@ -50,9 +50,9 @@ public class HatPictureTaker : MonoBehaviour
 		// Always uses the man01 prop prefix and places the hat with the offsets stored on its Hat
 		// component.
 		this.hatgo = Instantiate(Resources.Load("Hat/MF_character_man01_prop_" + hat.ToString()), this.testHat) as GameObject;
-		Hat hatscirpt = this.hatgo.GetComponent<Hat>();
-		this.hatgo.transform.localPosition = hatscirpt.localPosition;
-		this.hatgo.transform.localRotation = Quaternion.Euler(hatscirpt.localRotation);
-		this.hatgo.transform.localScale = hatscirpt.localScale;
+		Hat hatScript = this.hatgo.GetComponent<Hat>();
+		this.hatgo.transform.localPosition = hatScript.localPosition;
+		this.hatgo.transform.localRotation = Quaternion.Euler(hatScript.localRotation);
+		this.hatgo.transform.localScale = hatScript.localScale;
 	}
 }
