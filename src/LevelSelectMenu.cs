@@ -113,7 +113,7 @@ public class LevelSelectMenu : FullScreenMenu {
 		//Start by initializing all of the level list elements
 		List<LevelNames> orderedLevelList = Singleton<LevelModel>.instance.GetOrderedLevelList();
 		for (int i=0; i<orderedLevelList.Count; i++) {
-			GameObject newListContent = (GameObject) Instantiate(scrollListContentPrefab);
+			GameObject newListContent = Instantiate(scrollListContentPrefab);
 			newListContent.transform.SetParent(scrollContentParent, false);
 			newListContent.transform.SetAsLastSibling();
 			// Every card starts offscreen right. Only cards 0 and 1 are placed visibly afterwards.
