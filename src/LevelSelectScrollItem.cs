@@ -72,8 +72,7 @@ public class LevelSelectScrollItem : MonoBehaviour {
 				
 				// Shows total stars earned across all levels against this level's requirement, for
 				// example "4/10".
-				string starReqText = Singleton<LevelModel>.instance.GetTotalEarnedStars() + "/" + info.starsToUnlock;
-				lockedStarRequirementText.text = starReqText;
+				lockedStarRequirementText.text = Singleton<LevelModel>.instance.GetTotalEarnedStars() + "/" + info.starsToUnlock;
 			}
 		}
 		else {
