@@ -14,7 +14,7 @@ public class PyramidMummy : MonoBehaviour
     public float activationDistacne = 100f;
 
     private bool activated;
-    private bool deactivatd;
+    private bool deactivated;
     private float pushTimer;
     private float avoidTimer;
 
@@ -37,7 +37,7 @@ public class PyramidMummy : MonoBehaviour
 
     public bool dissappearAfterPushed = true;
 
-    private bool collidered;
+    private bool contactReported;
 
     // Use this for initialization
     void Awake()
@@ -70,7 +70,7 @@ public class PyramidMummy : MonoBehaviour
                     avoidTimer = 0f;
                     AudioController.instance.PlayPositionedOneShot(SoundEnum.MummyOutro, transform.position);
                 }
-                collidered = true;
+                contactReported = true;
             }
         }
     }
@@ -82,7 +82,7 @@ public class PyramidMummy : MonoBehaviour
         {
             return;
         }
-        if (deactivatd)
+        if (deactivated)
         {
             return;
         }
@@ -121,8 +121,8 @@ public class PyramidMummy : MonoBehaviour
             {
                 if (dissappearAfterPushed)
                 {
-                    // deactivatd is never cleared, so FixedUpdate does nothing from here on.
-                    deactivatd = true;
+                    // deactivated is never cleared, so FixedUpdate does nothing from here on.
+                    deactivated = true;
                     myRigidBody.isKinematic = true;
                     myRigidBody.GetComponent<Collider>().enabled = false;
                     animator.gameObject.SetActive(false);
@@ -139,13 +139,13 @@ public class PyramidMummy : MonoBehaviour
         }
 
         // tippyFudge replaces slope help with a 2.5× boost on the step after a reported contact.
-        // collidered is set only while pushing, and is cleared here so each report boosts once.
+        // contactReported is set only while pushing, and is cleared here so each report boosts once.
         if (tippyFudge)
         {
-            if (collidered)
+            if (contactReported)
             {
                 currentMoveVector = currentMoveVector * 2.5f;
-                collidered = false;
+                contactReported = false;
             }
         }
         else
