@@ -18,7 +18,7 @@ public class PinballPlunger : MonoBehaviour
     private Vector3 pullGuyPos;
     private Vector3 pushedPiecePos;
 
-    private float myDelta;
+    private float pullDistance;
     private AudioSource metalGroan;
 
     public Vector3 columnScale = new Vector3(2, .1f, 2);
@@ -73,18 +73,18 @@ public class PinballPlunger : MonoBehaviour
             myPos = this.transform.position;
             pushedPiece.MovePosition(pushedPiece.transform.position + delta);
             pushedPiecePos = pushedPiece.transform.position;
-            myDelta = (startPos - this.transform.position).magnitude;
+            pullDistance = (startPos - this.transform.position).magnitude;
 
             // A pull of 4.5 gives percent 0.5, which sets pitch to 0.625 and the column halfway to
             // columnScale.
-            float percent = myDelta / maxDistance;
+            float percent = pullDistance / maxDistance;
 
             metalGroan.pitch = Mathf.Lerp(.25f, 1f, percent);
             column.transform.localScale = Vector3.Lerp(Vector3.one, columnScale, percent);
 
             // Release needs more than 3 units of pull and an upward stick above 0.1. The guys are
             // disabled so they stop driving the plunger.
-            if (myDelta > minDistance)
+            if (pullDistance > minDistance)
             {
                 if (plungerGuys[0].GetScrubbedMovementVector().y > 0.1f)
                 {
