@@ -17,13 +17,13 @@ public class RigidBodySpeedLimit : MonoBehaviour {
 				myRigidBody.velocity = speedLimit*myRigidBody.velocity.normalized;
 			}
 		} else {
-			Vector3 data = myRigidBody.velocity;
-			Vector3 temp = data;
-			temp.y = 0;
-			if (temp.sqrMagnitude > (speedLimit*speedLimit) ) {
-				temp = speedLimit*temp.normalized;
-				temp.y = data.y;
-				myRigidBody.velocity = temp;
+			Vector3 velocity = myRigidBody.velocity;
+			Vector3 horizontalVelocity = velocity;
+			horizontalVelocity.y = 0;
+			if (horizontalVelocity.sqrMagnitude > (speedLimit*speedLimit) ) {
+				horizontalVelocity = speedLimit*horizontalVelocity.normalized;
+				horizontalVelocity.y = velocity.y;
+				myRigidBody.velocity = horizontalVelocity;
 			}
 		}
 	}
