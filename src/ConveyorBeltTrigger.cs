@@ -13,10 +13,10 @@ public class ConveyorBeltTrigger : MonoBehaviour {
     }
 
     void OnTriggerStay(Collider collider) {
-        Rigidbody otherrig = collider.GetComponent<Rigidbody>();
-        if(otherrig != null && !otherrig.isKinematic) {
+        Rigidbody otherBody = collider.GetComponent<Rigidbody>();
+        if(otherBody != null && !otherBody.isKinematic) {
             // Moves non-kinematic bodies along -transform.right at force units per second.
-            otherrig.MovePosition(otherrig.transform.position + Time.deltaTime * force * -transform.right);
+            otherBody.MovePosition(otherBody.transform.position + Time.deltaTime * force * -transform.right);
         }
     }
 }
