@@ -164,8 +164,7 @@ public class PyramidMummy : MonoBehaviour
         myRigidBody.AddForce(currentMoveVector, forceMode);
         currentMoveVector.y = 0;
 
-        float movementVectorMagnitude = currentMoveVector.magnitude;
-        SetSpeed(movementVectorMagnitude);
+        SetSpeed(currentMoveVector.magnitude);
 
         // While a tippyFudge mummy pushes, it faces its intended direction instead of its
         // velocity.
