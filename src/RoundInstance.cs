@@ -234,170 +234,170 @@ public class RoundInstance : MonoBehaviour {
                     active.isLeft = false;
                 } else if (b == CoopBehaviour.DuplicateLeftPlayer1)
                 {
-                    GameObject motherboard = Instantiate(active.gameObject, active.transform.position + active.transform.forward, active.transform.rotation) as GameObject;
-                    motherboard.transform.SetParent(active.transform.parent);
+                    GameObject duplicateGO = Instantiate(active.gameObject, active.transform.position + active.transform.forward, active.transform.rotation) as GameObject;
+                    duplicateGO.transform.SetParent(active.transform.parent);
 
-                    Pusher b1 = motherboard.GetComponent<Pusher>();
+                    Pusher duplicate = duplicateGO.GetComponent<Pusher>();
                     // FixAfterDuplicate runs before Initialize so the clone is set up from the
                     // original first.
-                    b1.FixAfterDuplicate(active.gameObject);
-                    b1.Initialize(MultiplayerController.instance.registeredPlayers[0].playerControllerID, playerCamera.gameObject, targetPosition, activePushedObject.transform);
-                    b1.isLeft = true;
+                    duplicate.FixAfterDuplicate(active.gameObject);
+                    duplicate.Initialize(MultiplayerController.instance.registeredPlayers[0].playerControllerID, playerCamera.gameObject, targetPosition, activePushedObject.transform);
+                    duplicate.isLeft = true;
 
                     // The clone joins the same lists the original belongs to, so it is toggled,
                     // enabled and frozen along with the others.
-                    activePusherObjects.Add(b1);
-                    inputComponents.Add(b1);
+                    activePusherObjects.Add(duplicate);
+                    inputComponents.Add(duplicate);
                     if(otherTrackedObjects.Contains(active.transform))
                     {
-                        otherTrackedObjects.Add(motherboard.transform);
+                        otherTrackedObjects.Add(duplicateGO.transform);
                     }
                     if(active.gameObject.GetComponent<Rigidbody>() != null && freezeTheseToo.Contains(active.gameObject.GetComponent<Rigidbody>())) {
-                        freezeTheseToo.Add(motherboard.GetComponent<Rigidbody>());
+                        freezeTheseToo.Add(duplicateGO.GetComponent<Rigidbody>());
                     }
                 } else if (b == CoopBehaviour.DuplicateRightPlayer1)
                 {
-                    GameObject motherboard = Instantiate(active.gameObject, active.transform.position + active.transform.forward, active.transform.rotation) as GameObject;
-                    motherboard.transform.SetParent(active.transform.parent);
+                    GameObject duplicateGO = Instantiate(active.gameObject, active.transform.position + active.transform.forward, active.transform.rotation) as GameObject;
+                    duplicateGO.transform.SetParent(active.transform.parent);
 
-                    Pusher b1 = motherboard.GetComponent<Pusher>();
-                    b1.FixAfterDuplicate(active.gameObject);
-                    b1.Initialize(MultiplayerController.instance.registeredPlayers[0].playerControllerID, playerCamera.gameObject, targetPosition, activePushedObject.transform);
-                    b1.isLeft = false;
+                    Pusher duplicate = duplicateGO.GetComponent<Pusher>();
+                    duplicate.FixAfterDuplicate(active.gameObject);
+                    duplicate.Initialize(MultiplayerController.instance.registeredPlayers[0].playerControllerID, playerCamera.gameObject, targetPosition, activePushedObject.transform);
+                    duplicate.isLeft = false;
 
-                    activePusherObjects.Add(b1);
-                    inputComponents.Add(b1);
+                    activePusherObjects.Add(duplicate);
+                    inputComponents.Add(duplicate);
                     if (otherTrackedObjects.Contains(active.transform))
                     {
-                        otherTrackedObjects.Add(motherboard.transform);
+                        otherTrackedObjects.Add(duplicateGO.transform);
                     }
                     if (active.gameObject.GetComponent<Rigidbody>() != null && freezeTheseToo.Contains(active.gameObject.GetComponent<Rigidbody>()))
                     {
-                        freezeTheseToo.Add(motherboard.GetComponent<Rigidbody>());
+                        freezeTheseToo.Add(duplicateGO.GetComponent<Rigidbody>());
                     }
                 } else if (b == CoopBehaviour.DuplicateLeftPlayer2)
                 {
-                    GameObject motherboard = Instantiate(active.gameObject, active.transform.position - active.transform.forward, active.transform.rotation) as GameObject;
-                    motherboard.transform.SetParent(active.transform.parent);
+                    GameObject duplicateGO = Instantiate(active.gameObject, active.transform.position - active.transform.forward, active.transform.rotation) as GameObject;
+                    duplicateGO.transform.SetParent(active.transform.parent);
 
-                    Pusher b1 = motherboard.GetComponent<Pusher>();
-                    b1.FixAfterDuplicate(active.gameObject);
-                    b1.Initialize(MultiplayerController.instance.registeredPlayers[1].playerControllerID, playerCamera.gameObject, targetPosition, activePushedObject.transform);
-                    b1.isLeft = true;
+                    Pusher duplicate = duplicateGO.GetComponent<Pusher>();
+                    duplicate.FixAfterDuplicate(active.gameObject);
+                    duplicate.Initialize(MultiplayerController.instance.registeredPlayers[1].playerControllerID, playerCamera.gameObject, targetPosition, activePushedObject.transform);
+                    duplicate.isLeft = true;
 
-                    activePusherObjects.Add(b1);
-                    inputComponents.Add(b1);
+                    activePusherObjects.Add(duplicate);
+                    inputComponents.Add(duplicate);
                     if (otherTrackedObjects.Contains(active.transform))
                     {
-                        otherTrackedObjects.Add(motherboard.transform);
+                        otherTrackedObjects.Add(duplicateGO.transform);
                     }
                     if (active.gameObject.GetComponent<Rigidbody>() != null && freezeTheseToo.Contains(active.gameObject.GetComponent<Rigidbody>()))
                     {
-                        freezeTheseToo.Add(motherboard.GetComponent<Rigidbody>());
+                        freezeTheseToo.Add(duplicateGO.GetComponent<Rigidbody>());
                     }
                 } else if (b == CoopBehaviour.DuplicateRightPlayer2)
                 {
-                    GameObject motherboard = Instantiate(active.gameObject, active.transform.position - active.transform.forward, active.transform.rotation) as GameObject;
-                    motherboard.transform.SetParent(active.transform.parent);
+                    GameObject duplicateGO = Instantiate(active.gameObject, active.transform.position - active.transform.forward, active.transform.rotation) as GameObject;
+                    duplicateGO.transform.SetParent(active.transform.parent);
 
-                    Pusher b1 = motherboard.GetComponent<Pusher>();
-                    b1.FixAfterDuplicate(active.gameObject);
-                    b1.Initialize(MultiplayerController.instance.registeredPlayers[1].playerControllerID, playerCamera.gameObject, targetPosition, activePushedObject.transform);
-                    b1.isLeft = false;
+                    Pusher duplicate = duplicateGO.GetComponent<Pusher>();
+                    duplicate.FixAfterDuplicate(active.gameObject);
+                    duplicate.Initialize(MultiplayerController.instance.registeredPlayers[1].playerControllerID, playerCamera.gameObject, targetPosition, activePushedObject.transform);
+                    duplicate.isLeft = false;
 
-                    activePusherObjects.Add(b1);
-                    inputComponents.Add(b1);
+                    activePusherObjects.Add(duplicate);
+                    inputComponents.Add(duplicate);
                     if (otherTrackedObjects.Contains(active.transform))
                     {
-                        otherTrackedObjects.Add(motherboard.transform);
+                        otherTrackedObjects.Add(duplicateGO.transform);
                     }
                     if (active.gameObject.GetComponent<Rigidbody>() != null && freezeTheseToo.Contains(active.gameObject.GetComponent<Rigidbody>()))
                     {
-                        freezeTheseToo.Add(motherboard.GetComponent<Rigidbody>());
+                        freezeTheseToo.Add(duplicateGO.GetComponent<Rigidbody>());
                     }
                 }
                 else if (b == CoopBehaviour.DuplicateLeftPlayer3)
                 {
-                    GameObject motherboard = Instantiate(active.gameObject, active.transform.position - active.transform.forward - active.transform.right, active.transform.rotation) as GameObject;
-                    motherboard.transform.SetParent(active.transform.parent);
+                    GameObject duplicateGO = Instantiate(active.gameObject, active.transform.position - active.transform.forward - active.transform.right, active.transform.rotation) as GameObject;
+                    duplicateGO.transform.SetParent(active.transform.parent);
 
-                    Pusher b1 = motherboard.GetComponent<Pusher>();
-                    b1.FixAfterDuplicate(active.gameObject);
-                    b1.Initialize(MultiplayerController.instance.registeredPlayers[2].playerControllerID, playerCamera.gameObject, targetPosition, activePushedObject.transform);
-                    b1.isLeft = true;
+                    Pusher duplicate = duplicateGO.GetComponent<Pusher>();
+                    duplicate.FixAfterDuplicate(active.gameObject);
+                    duplicate.Initialize(MultiplayerController.instance.registeredPlayers[2].playerControllerID, playerCamera.gameObject, targetPosition, activePushedObject.transform);
+                    duplicate.isLeft = true;
 
-                    activePusherObjects.Add(b1);
-                    inputComponents.Add(b1);
+                    activePusherObjects.Add(duplicate);
+                    inputComponents.Add(duplicate);
                     if (otherTrackedObjects.Contains(active.transform))
                     {
-                        otherTrackedObjects.Add(motherboard.transform);
+                        otherTrackedObjects.Add(duplicateGO.transform);
                     }
                     if (active.gameObject.GetComponent<Rigidbody>() != null && freezeTheseToo.Contains(active.gameObject.GetComponent<Rigidbody>()))
                     {
-                        freezeTheseToo.Add(motherboard.GetComponent<Rigidbody>());
+                        freezeTheseToo.Add(duplicateGO.GetComponent<Rigidbody>());
                     }
                 }
                 else if (b == CoopBehaviour.DuplicateRightPlayer3)
                 {
-                    GameObject motherboard = Instantiate(active.gameObject, active.transform.position - active.transform.forward - active.transform.right, active.transform.rotation) as GameObject;
-                    motherboard.transform.SetParent(active.transform.parent);
+                    GameObject duplicateGO = Instantiate(active.gameObject, active.transform.position - active.transform.forward - active.transform.right, active.transform.rotation) as GameObject;
+                    duplicateGO.transform.SetParent(active.transform.parent);
 
-                    Pusher b1 = motherboard.GetComponent<Pusher>();
-                    b1.FixAfterDuplicate(active.gameObject);
-                    b1.Initialize(MultiplayerController.instance.registeredPlayers[2].playerControllerID, playerCamera.gameObject, targetPosition, activePushedObject.transform);
-                    b1.isLeft = false;
+                    Pusher duplicate = duplicateGO.GetComponent<Pusher>();
+                    duplicate.FixAfterDuplicate(active.gameObject);
+                    duplicate.Initialize(MultiplayerController.instance.registeredPlayers[2].playerControllerID, playerCamera.gameObject, targetPosition, activePushedObject.transform);
+                    duplicate.isLeft = false;
 
-                    activePusherObjects.Add(b1);
-                    inputComponents.Add(b1);
+                    activePusherObjects.Add(duplicate);
+                    inputComponents.Add(duplicate);
                     if (otherTrackedObjects.Contains(active.transform))
                     {
-                        otherTrackedObjects.Add(motherboard.transform);
+                        otherTrackedObjects.Add(duplicateGO.transform);
                     }
                     if (active.gameObject.GetComponent<Rigidbody>() != null && freezeTheseToo.Contains(active.gameObject.GetComponent<Rigidbody>()))
                     {
-                        freezeTheseToo.Add(motherboard.GetComponent<Rigidbody>());
+                        freezeTheseToo.Add(duplicateGO.GetComponent<Rigidbody>());
                     }
                 }
                 else if (b == CoopBehaviour.DuplicateLeftPlayer4)
                 {
-                    GameObject motherboard = Instantiate(active.gameObject, active.transform.position - active.transform.forward + active.transform.right, active.transform.rotation) as GameObject;
-                    motherboard.transform.SetParent(active.transform.parent);
+                    GameObject duplicateGO = Instantiate(active.gameObject, active.transform.position - active.transform.forward + active.transform.right, active.transform.rotation) as GameObject;
+                    duplicateGO.transform.SetParent(active.transform.parent);
 
-                    Pusher b1 = motherboard.GetComponent<Pusher>();
-                    b1.FixAfterDuplicate(active.gameObject);
-                    b1.Initialize(MultiplayerController.instance.registeredPlayers[3].playerControllerID, playerCamera.gameObject, targetPosition, activePushedObject.transform);
-                    b1.isLeft = true;
+                    Pusher duplicate = duplicateGO.GetComponent<Pusher>();
+                    duplicate.FixAfterDuplicate(active.gameObject);
+                    duplicate.Initialize(MultiplayerController.instance.registeredPlayers[3].playerControllerID, playerCamera.gameObject, targetPosition, activePushedObject.transform);
+                    duplicate.isLeft = true;
 
-                    activePusherObjects.Add(b1);
-                    inputComponents.Add(b1);
+                    activePusherObjects.Add(duplicate);
+                    inputComponents.Add(duplicate);
                     if (otherTrackedObjects.Contains(active.transform))
                     {
-                        otherTrackedObjects.Add(motherboard.transform);
+                        otherTrackedObjects.Add(duplicateGO.transform);
                     }
                     if (active.gameObject.GetComponent<Rigidbody>() != null && freezeTheseToo.Contains(active.gameObject.GetComponent<Rigidbody>()))
                     {
-                        freezeTheseToo.Add(motherboard.GetComponent<Rigidbody>());
+                        freezeTheseToo.Add(duplicateGO.GetComponent<Rigidbody>());
                     }
                 }
                 else if (b == CoopBehaviour.DuplicateRightPlayer4)
                 {
-                    GameObject motherboard = Instantiate(active.gameObject, active.transform.position - active.transform.forward + active.transform.right, active.transform.rotation) as GameObject;
-                    motherboard.transform.SetParent(active.transform.parent);
+                    GameObject duplicateGO = Instantiate(active.gameObject, active.transform.position - active.transform.forward + active.transform.right, active.transform.rotation) as GameObject;
+                    duplicateGO.transform.SetParent(active.transform.parent);
 
-                    Pusher b1 = motherboard.GetComponent<Pusher>();
-                    b1.FixAfterDuplicate(active.gameObject);
-                    b1.Initialize(MultiplayerController.instance.registeredPlayers[3].playerControllerID, playerCamera.gameObject, targetPosition, activePushedObject.transform);
-                    b1.isLeft = false;
+                    Pusher duplicate = duplicateGO.GetComponent<Pusher>();
+                    duplicate.FixAfterDuplicate(active.gameObject);
+                    duplicate.Initialize(MultiplayerController.instance.registeredPlayers[3].playerControllerID, playerCamera.gameObject, targetPosition, activePushedObject.transform);
+                    duplicate.isLeft = false;
 
-                    activePusherObjects.Add(b1);
-                    inputComponents.Add(b1);
+                    activePusherObjects.Add(duplicate);
+                    inputComponents.Add(duplicate);
                     if (otherTrackedObjects.Contains(active.transform))
                     {
-                        otherTrackedObjects.Add(motherboard.transform);
+                        otherTrackedObjects.Add(duplicateGO.transform);
                     }
                     if (active.gameObject.GetComponent<Rigidbody>() != null && freezeTheseToo.Contains(active.gameObject.GetComponent<Rigidbody>()))
                     {
-                        freezeTheseToo.Add(motherboard.GetComponent<Rigidbody>());
+                        freezeTheseToo.Add(duplicateGO.GetComponent<Rigidbody>());
                     }
                 }
             }
