@@ -176,8 +176,8 @@ public class RoundController : MonoBehaviour {
 					// Keyboard devices are read through KeyboardDeviceInput's own button flags
 					// instead of Action1.
 					if (inputInstance.GetType () == typeof (KeyboardDeviceInput)) {
-						KeyboardDeviceInput test = inputInstance as KeyboardDeviceInput;
-						if (test.AButtonDown) {
+						KeyboardDeviceInput keyboard = inputInstance as KeyboardDeviceInput;
+						if (keyboard.AButtonDown) {
 							currentRound.ToggleInputsEnabled (false);
 							buttonStillDown = true;
 							// One charge sound is shared by all players and created by the first
@@ -189,7 +189,7 @@ public class RoundController : MonoBehaviour {
 								chargeSound.volume = vollow;
 							}
 						}
-						if (test.AButtonPressed) {
+						if (keyboard.AButtonPressed) {
 							lockInTimer += overall;
 							playerUI.SetCircleProgress (lockInTimer / lockInTime);
 							if (chargeSound != null) {
@@ -256,8 +256,8 @@ public class RoundController : MonoBehaviour {
 			if (inputInstance != null) {
 
 				if (inputInstance.GetType () == typeof (KeyboardDeviceInput)) {
-					KeyboardDeviceInput test = inputInstance as KeyboardDeviceInput;
-					if (test.AButtonDown) {
+					KeyboardDeviceInput keyboard = inputInstance as KeyboardDeviceInput;
+					if (keyboard.AButtonDown) {
 						currentRound.ToggleInputsEnabled (false);
 						// A fresh press replaces any lingering charge sound.
 						if (chargeSound != null) {
@@ -268,7 +268,7 @@ public class RoundController : MonoBehaviour {
 						chargeSound.pitch = freqLow;
 						chargeSound.volume = vollow;
 					}
-					if (test.AButtonPressed) {
+					if (keyboard.AButtonPressed) {
 						lockInTimer += Time.deltaTime;
 						playerUI.SetCircleProgress (lockInTimer / lockInTime);
 						if (chargeSound != null) {
@@ -285,7 +285,7 @@ public class RoundController : MonoBehaviour {
 					}
 					// For a single player, reset is driven by the release event rather than by
 					// absence of input.
-					if (test.AButtonUp) {
+					if (keyboard.AButtonUp) {
 						currentRound.ToggleInputsEnabled (true);
 						lockInTimer = 0f;
 						playerUI.SetCircleProgress (0);
