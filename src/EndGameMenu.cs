@@ -161,7 +161,7 @@ public class EndGameMenu : FullScreenMenu
         for (int i = 0; i < orderedScoreList.Count; i++)
         {
             //instantiate something
-            GameObject listItemGO = Instantiate(listItemPrefab) as GameObject;
+            GameObject listItemGO = Instantiate(listItemPrefab);
 
             listItemGO.transform.SetParent(scoreListParent, false);
             listItemGO.transform.SetAsLastSibling();

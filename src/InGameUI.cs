@@ -141,7 +141,7 @@ public class InGameUI : MonoBehaviour {
 		}
 		godAnimations = new List<GodAnimationPrefab> ();
 		foreach (GameObject godGO in godAnimatorPrefabs) {
-			GameObject newGOD = GameObject.Instantiate (godGO) as GameObject;
+			GameObject newGOD = GameObject.Instantiate (godGO);
 			newGOD.transform.SetParent (scoreGodParent, false);
 			godAnimations.Add (newGOD.GetComponent<GodAnimationPrefab> ());
 			newGOD.gameObject.SetActive (false);

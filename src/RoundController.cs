@@ -168,7 +168,7 @@ public class RoundController : MonoBehaviour {
 			bool buttonStillDown = false;
 			// Each player holding adds deltaTime / playerCount * 1.25. With 4 players and
 			// lockInTime 1, all holding locks in after 0.8 s, and one holding takes 3.2 s.
-			float overall = Time.deltaTime / (float)Singleton<MultiplayerController>.instance.GetRegisteredPlayerCount ();
+			float overall = Time.deltaTime / Singleton<MultiplayerController>.instance.GetRegisteredPlayerCount ();
 			overall *= 1.25f;
 			for (int i = 0; i < Singleton<MultiplayerController>.instance.GetRegisteredPlayerCount (); i++) {
 				InControl.InputDevice inputInstance = Singleton<ControllerInputManager>.instance.GetInputInstance (Singleton<MultiplayerController>.instance.registeredPlayers[i].playerControllerID);
