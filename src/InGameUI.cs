@@ -166,7 +166,7 @@ public class InGameUI : MonoBehaviour {
 			yield return null;
 		}
 
-		float tateInTime = 0.5f;
+		float reactionTime = 0.5f;
 		timer = 0;
 		if (score <= badReactionThreshold) {
 			AudioController.instance.PlaySound (badReactions, Vector3.zero, AudioGroupEnum.UI);
@@ -175,7 +175,7 @@ public class InGameUI : MonoBehaviour {
 		} else {
 			AudioController.instance.PlaySound (goodReactions, Vector3.zero, AudioGroupEnum.UI);
 		}
-		while (timer <= tateInTime) {
+		while (timer <= reactionTime) {
 			timer += Singleton<MenuSystem>.instance.uiDeltaTime;
 			yield return null;
 		}
