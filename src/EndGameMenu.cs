@@ -286,18 +286,18 @@ public class EndGameMenu : FullScreenMenu
         starFG3.gameObject.SetActive(false);
         // Stars come from the best score: 500 gives one, 700 two, 900 three. Each star starts 0.35
         // s after the previous one, at 0.1, 0.45 and 0.8 s.
-        if (highestScore >= 900)
+        if (highestScore >= LevelInfo.THREE_STAR_SCORE)
         {
             StartCoroutine(ActivateStar(starFG1, 0.1f, SoundEnum.Star1));
             StartCoroutine(ActivateStar(starFG2, 0.1f + starInTime, SoundEnum.Star2));
             StartCoroutine(ActivateStar(starFG3, 0.1f + starInTime + starInTime, SoundEnum.Star3));
         }
-        else if(highestScore >= 700)
+        else if(highestScore >= LevelInfo.TWO_STAR_SCORE)
         {
             StartCoroutine(ActivateStar(starFG1, 0.1f, SoundEnum.Star1));
             StartCoroutine(ActivateStar(starFG2, 0.1f + starInTime, SoundEnum.Star2));
         }
-        else if (highestScore >= 500)
+        else if (highestScore >= LevelInfo.ONE_STAR_SCORE)
         {
             StartCoroutine(ActivateStar(starFG1, 0.1f, SoundEnum.Star1));
         }
