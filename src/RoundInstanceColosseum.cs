@@ -11,7 +11,7 @@ public class RoundInstanceColosseum : RoundInstance {
     override public float ScoreRound() {
         float fullRotationLength = 360;
 
-        float comparerZLength = 360;
+        float tiltPeriod = 360;
 
         ColosseumPushed activeColPushed = activePushedObject as ColosseumPushed;
 
@@ -29,25 +29,25 @@ public class RoundInstanceColosseum : RoundInstance {
         distance = Mathf.Max(0, -graceDistance + distance);
         // Folds the Euler difference into 0..180. For example, 350 against 10 gives |-340| = 340,
         // then 20.
-        float tiltComparer = Mathf.Abs(rotVect.y % fullRotationLength);
-        if (tiltComparer > fullRotationLength / 2.0f) {
-            tiltComparer = fullRotationLength - tiltComparer;
+        float spinDifference = Mathf.Abs(rotVect.y % fullRotationLength);
+        if (spinDifference > fullRotationLength / 2.0f) {
+            spinDifference = fullRotationLength - spinDifference;
         }
 
-        float angleComparerX = Mathf.Abs(rotVect.x % comparerZLength);
-        if (angleComparerX > comparerZLength / 2.0f) {
-            angleComparerX = comparerZLength - angleComparerX;
+        float axisTiltDifference = Mathf.Abs(rotVect.x % tiltPeriod);
+        if (axisTiltDifference > tiltPeriod / 2.0f) {
+            axisTiltDifference = tiltPeriod - axisTiltDifference;
         }
 
         // Holds the folded x difference plus the folded z difference, so it ranges 0..360.
-        float rotDotProduct = angleComparerX;
+        float tiltDifference = axisTiltDifference;
 
-        angleComparerX = Mathf.Abs(rotVect.z % comparerZLength);
-        if (angleComparerX > comparerZLength / 2.0f) {
-            angleComparerX = comparerZLength - angleComparerX;
+        axisTiltDifference = Mathf.Abs(rotVect.z % tiltPeriod);
+        if (axisTiltDifference > tiltPeriod / 2.0f) {
+            axisTiltDifference = tiltPeriod - axisTiltDifference;
         }
 
-        rotDotProduct += angleComparerX;
+        tiltDifference += axisTiltDifference;
 
         float posScore = 0;
 
@@ -61,8 +61,8 @@ public class RoundInstanceColosseum : RoundInstance {
 
         // Each angle is capped at 180 and divided by 720, so this score only ranges from 1 down to
         // 0.75. tiltScore below behaves the same.
-        float spinScore = 1f - Mathf.Min(fullRotationLength / 2, tiltComparer) / fullRotationLength / 2f;
-        float tiltScore = 1f - Mathf.Min(comparerZLength / 2f, rotDotProduct) / comparerZLength / 2f;
+        float spinScore = 1f - Mathf.Min(fullRotationLength / 2, spinDifference) / fullRotationLength / 2f;
+        float tiltScore = 1f - Mathf.Min(tiltPeriod / 2f, tiltDifference) / tiltPeriod / 2f;
 
         float combinedRotationalValue = verticalHorizontalRotationSplit * tiltScore + (1f - verticalHorizontalRotationSplit) * spinScore;
 
