@@ -56,7 +56,7 @@ public class RoundInstancePyramid : RoundInstance
             }
 
             // Tilt sums the x and z errors, so it can reach a whole period before the cap below.
-            float fudgedTogether = tiltDistance;
+            float tiltSum = tiltDistance;
 
             tiltDistance = Mathf.Abs(rotationDiff.z % periodTilt);
             if (tiltDistance > periodTilt / 2f)
@@ -64,7 +64,7 @@ public class RoundInstancePyramid : RoundInstance
                 tiltDistance = periodTilt - tiltDistance;
             }
 
-            fudgedTogether += tiltDistance;
+            tiltSum += tiltDistance;
 
             float distanceScore = 0f;
             // Falls linearly from 1 at zero distance to nearDistanceScoreThreshold at
@@ -83,7 +83,7 @@ public class RoundInstancePyramid : RoundInstance
             // Division runs left to right, giving x / (2·period). With x capped at period/2, both
             // spin and tilt scores stay between 0.75 and 1.
             float spinScore = 1f - (Mathf.Min(periodSpin / 2f, spinDistance) / periodSpin / 2f);
-            float tiltScore = 1f - (Mathf.Min(periodTilt / 2f, fudgedTogether) / periodTilt / 2f);
+            float tiltScore = 1f - (Mathf.Min(periodTilt / 2f, tiltSum) / periodTilt / 2f);
 
             // verticalHorizontalRotationSplit weights tilt against spin.
             float combinedRotationalValue = verticalHorizontalRotationSplit * tiltScore
@@ -147,7 +147,7 @@ public class RoundInstancePyramid : RoundInstance
             tiltDistance = periodTilt - tiltDistance;
         }
 
-        float fudgedTogether = tiltDistance;
+        float tiltSum = tiltDistance;
 
         tiltDistance = Mathf.Abs(rotationDiff.z % periodTilt);
         if (tiltDistance > periodTilt / 2f)
@@ -155,7 +155,7 @@ public class RoundInstancePyramid : RoundInstance
             tiltDistance = periodTilt - tiltDistance;
         }
 
-        fudgedTogether += tiltDistance;
+        tiltSum += tiltDistance;
 
         float distanceScore = 0f;
         if (distanceMagnitude < nearDistance)
@@ -168,7 +168,7 @@ public class RoundInstancePyramid : RoundInstance
         }
 
         float spinScore = 1f - (Mathf.Min(periodSpin / 2f, spinDistance) / periodSpin / 2f);
-        float tiltScore = 1f - (Mathf.Min(periodTilt / 2f, fudgedTogether) / periodTilt / 2f);
+        float tiltScore = 1f - (Mathf.Min(periodTilt / 2f, tiltSum) / periodTilt / 2f);
 
         float combinedRotationalValue = verticalHorizontalRotationSplit * tiltScore
             + (1f - verticalHorizontalRotationSplit) * spinScore;
@@ -226,7 +226,7 @@ public class RoundInstancePyramid : RoundInstance
             tiltDistance = periodTilt - tiltDistance;
         }
 
-        float fudgedTogether = tiltDistance;
+        float tiltSum = tiltDistance;
 
         tiltDistance = Mathf.Abs(rotationDiff.z % periodTilt);
         if (tiltDistance > periodTilt / 2f)
@@ -234,7 +234,7 @@ public class RoundInstancePyramid : RoundInstance
             tiltDistance = periodTilt - tiltDistance;
         }
 
-        fudgedTogether += tiltDistance;
+        tiltSum += tiltDistance;
 
         float distanceScore = 0f;
         if (distanceMagnitude < nearDistance)
@@ -247,7 +247,7 @@ public class RoundInstancePyramid : RoundInstance
         }
 
         float spinScore = 1f - (Mathf.Min(periodSpin / 2f, spinDistance) / periodSpin / 2f);
-        float tiltScore = 1f - (Mathf.Min(periodTilt / 2f, fudgedTogether) / periodTilt / 2f);
+        float tiltScore = 1f - (Mathf.Min(periodTilt / 2f, tiltSum) / periodTilt / 2f);
 
         float combinedRotationalValue = verticalHorizontalRotationSplit * tiltScore
             + (1f - verticalHorizontalRotationSplit) * spinScore;
