@@ -38,7 +38,7 @@ public class RoundInstancePyramidQuicksand : RoundInstancePyramid
 			{
 				break;
 			}
-			StartCoroutine(DoRaftMove(sinkingPlatforms[i], sinkSpeed));
+			StartCoroutine(DoPlatformSink(sinkingPlatforms[i], sinkSpeed));
 			yield return new WaitForSeconds(sinkSpread);
 			// The field itself shrinks, so each gap is shorter than the last: 5, 4.9, 4.8 s.
 			// Another activation of the same instance starts from the reduced gap.
@@ -46,7 +46,7 @@ public class RoundInstancePyramidQuicksand : RoundInstancePyramid
 		}
 	}
 
-	private IEnumerator DoRaftMove(Rigidbody block, float speed)
+	private IEnumerator DoPlatformSink(Rigidbody block, float speed)
 	{
 		// With the defaults, a platform drops 7.5 units in about 0.79 s.
 		float time = sinkDistance / speed;
