@@ -241,7 +241,7 @@ public class AudioController : MonoBehaviour {
         // local frame, so its direction and distance match that camera's view.
         Vector3 localSoundPosition = tmpCameraTransform.InverseTransformPoint(soundPosition);
 
-        AudioSource playerSource = PlaySound(soundEnum, transform.position + localSoundPosition, AudioGroupEnum.SoundEffects, volume, true);
+        PlaySound(soundEnum, transform.position + localSoundPosition, AudioGroupEnum.SoundEffects, volume, true);
     }
 
     public AudioSource PlayMovingPositioned(SoundEnum[] soundEnum, Transform soundPosition, Transform cameraTransform = null, float volume = 1.0f) {

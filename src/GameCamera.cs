@@ -289,10 +289,9 @@ public class GameCamera : MonoBehaviour
             }
         }
 
-        float speedDif = outside;
         // While the overshoot beats 4 × step (0.08 at a 0.02 s step), the retract speed grows by
         // that amount each step. Otherwise it decays back to the floor of 4.
-        if (speedDif > targetRetractSpeed * Time.fixedDeltaTime)
+        if (outside > targetRetractSpeed * Time.fixedDeltaTime)
         {
             retractSpeed += targetRetractSpeed * Time.fixedDeltaTime;
         }

@@ -63,9 +63,7 @@ public class RoundInstanceBayonSlingshot : RoundInstanceBayon
     {
         base.InitializeCooperative(playerCamera, ownerRoundController);
 
-        MonoBehaviour script = helicopterInputScripts[0];
-
-        DoCoopRulesCheck(script, playerCamera);
+        DoCoopRulesCheck(helicopterInputScripts[0], playerCamera);
 
         activePushedObject.GetComponent<Rigidbody>().isKinematic = true;
 
