@@ -41,12 +41,12 @@ public class RoundInstanceBayon : RoundInstance {
         if (tiltDifference > maxAngleWrap / 2) {
             tiltDifference = maxAngleWrap - tiltDifference;
         }
-        float rotationDifferenceMagnitude = tiltDifference;
+        float tiltSum = tiltDifference;
         tiltDifference = Mathf.Abs(rotationDifference.z % maxAngleWrap);
         if (tiltDifference > maxAngleWrap / 2) {
             tiltDifference = maxAngleWrap - tiltDifference;
         }
-        rotationDifferenceMagnitude += tiltDifference;
+        tiltSum += tiltDifference;
 
 
 
@@ -63,7 +63,7 @@ public class RoundInstanceBayon : RoundInstance {
         // Both rotation scores range from 0.75 to 1, since each error is capped at half its range
         // and then halved again.
         float spinScore = 1 - ((Mathf.Min(maxAngle / 2, spinDifference) / maxAngle) / 2);
-        float tiltScore = (1 - (Mathf.Min(maxAngleWrap / 2, rotationDifferenceMagnitude) / maxAngleWrap) / 2);
+        float tiltScore = (1 - (Mathf.Min(maxAngleWrap / 2, tiltSum) / maxAngleWrap) / 2);
 
         float combinedRotationalValue = (verticalHorizontalRotationSplit * tiltScore + (1 - verticalHorizontalRotationSplit) * spinScore);
 

@@ -15,13 +15,13 @@ public class RoundInstanceColosseum : RoundInstance {
 
         ColosseumPushed activeColPushed = activePushedObject as ColosseumPushed;
 
-        Vector3 distanceAndPosPlayer = activeColPushed.pushedTargetComparer.position;
+        Vector3 pushedPosition = activeColPushed.pushedTargetComparer.position;
         Vector3 pushedRotation = activeColPushed.pushedTargetComparer.rotation.eulerAngles;
 
-        Vector3 distanceAndPosTarget = targetPushedComparer.position;
+        Vector3 positionTarget = targetPushedComparer.position;
         Vector3 rotationTarget = targetPushedComparer.rotation.eulerAngles;
 
-        Vector3 distanceVect = (distanceAndPosPlayer - distanceAndPosTarget);
+        Vector3 distanceVect = (pushedPosition - positionTarget);
         Vector3 rotVect = (pushedRotation - rotationTarget);
 
         float distance = distanceVect.magnitude;
