@@ -145,10 +145,10 @@ namespace UnityEngine
 
         static object CopyStruct(object v, Func<Object, Object> remap)
         {
-            object boxed = v; // already a boxed copy
+            // v is already a boxed copy: its fields are set in place.
             foreach (var f in v.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                if (!f.FieldType.IsPrimitive && !f.FieldType.IsEnum && CopyValue(f.GetValue(v), remap) is var x && x != Skip) f.SetValue(boxed, x);
-            return boxed;
+                if (!f.FieldType.IsPrimitive && !f.FieldType.IsEnum && CopyValue(f.GetValue(v), remap) is var x && x != Skip) f.SetValue(v, x);
+            return v;
         }
 
         // Value types with only primitive/enum fields (vectors, colours, rects) need no deep copy.
