@@ -69,11 +69,11 @@ namespace UnityEngine
             Collect(this, includeInactive, list);
             return list.ToArray();
         }
-        static void Collect<T>(GameObject go, bool inactive, List<T> into)
+        static void Collect<T>(GameObject go, bool includeInactive, List<T> into)
         {
-            if (!inactive && !go.activeInHierarchy) return;
+            if (!includeInactive && !go.activeInHierarchy) return;
             into.AddRange(go.GetComponents<T>());
-            foreach (var child in go.transform.m_children.ToArray()) Collect(child.gameObject, inactive, into);
+            foreach (var child in go.transform.m_children.ToArray()) Collect(child.gameObject, includeInactive, into);
         }
 
         public void SendMessage(string methodName, object value)
