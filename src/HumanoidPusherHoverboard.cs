@@ -34,7 +34,7 @@ public class HumanoidPusherHoverboard : HumanoidPusher
 
         if (flyingfix && collision.gameObject.tag == "Terrain")
         {
-            touchedTerrainsCoutns++;
+            touchedTerrainCounts++;
         }
     }
     public override void OnCollisionExit(Collision collision)
@@ -43,7 +43,7 @@ public class HumanoidPusherHoverboard : HumanoidPusher
 
         if (flyingfix && collision.gameObject.tag == "Terrain")
         {
-            touchedTerrainsCoutns--;
+            touchedTerrainCounts--;
         }
     }
 
@@ -52,7 +52,7 @@ public class HumanoidPusherHoverboard : HumanoidPusher
     /// Number of terrain colliders touching the board right now. Zero or less counts as airborne
     /// for flyingfix.
     /// </summary>
-    private int touchedTerrainsCoutns;
+    private int touchedTerrainCounts;
 
     protected override void FixedUpdate()
     {
@@ -114,7 +114,7 @@ public class HumanoidPusherHoverboard : HumanoidPusher
 
             // Extra downward push while off terrain, e.g. 25 × 0.02 s = 0.5 taken from y each
             // step, on top of any slope help.
-            if (flyingfix && touchedTerrainsCoutns <= 0)
+            if (flyingfix && touchedTerrainCounts <= 0)
             {
                 movement.y -= Time.fixedDeltaTime * 25.0f;
             }
