@@ -25,7 +25,7 @@ public class HumanoidPusherCharacterController : Pusher
         // isLeft picks the left stick, otherwise the right one. The keyboard device keeps its
         // sticks in its own properties, so it has to be cast instead of read through InControl
         // controls.
-        Vector2 leftStickInput = isLeft ? (GetInput().GetType() == typeof(KeyboardDeviceInput) ? (controller as KeyboardDeviceInput).leftStick : controller.LeftStick.Value)
+        Vector2 stickInput = isLeft ? (GetInput().GetType() == typeof(KeyboardDeviceInput) ? (controller as KeyboardDeviceInput).leftStick : controller.LeftStick.Value)
                                       : GetInput().GetType() == typeof(KeyboardDeviceInput) ? (controller as KeyboardDeviceInput).rightStick : controller.RightStick.Value;
         Vector3 camForward = playerCamera.transform.TransformDirection(Vector3.forward);
         camForward.y = 0;
@@ -35,7 +35,7 @@ public class HumanoidPusherCharacterController : Pusher
 
         // Normalizing makes any stick tilt give full speed. Zero input stays zero, so the
         // character then stops.
-        Vector3 movement = movementSpeed * Time.fixedDeltaTime * (leftStickInput.x * camRight + leftStickInput.y * camForward).normalized;
+        Vector3 movement = movementSpeed * Time.fixedDeltaTime * (stickInput.x * camRight + stickInput.y * camForward).normalized;
         // The vertical part is replaced by a fixed downward step, not an accumulated fall, e.g. -5
         // × 0.02 s = -0.1 units per step.
         movement.y = Time.fixedDeltaTime * gravity;

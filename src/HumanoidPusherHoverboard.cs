@@ -59,7 +59,7 @@ public class HumanoidPusherHoverboard : HumanoidPusher
         
         //Get Controller Input
         InputDevice controller = GetInput();
-        Vector2 leftStickInput = isLeft ? (GetInput().GetType() == typeof(KeyboardDeviceInput) ? (controller as KeyboardDeviceInput).leftStick : controller.LeftStick.Value)
+        Vector2 stickInput = isLeft ? (GetInput().GetType() == typeof(KeyboardDeviceInput) ? (controller as KeyboardDeviceInput).leftStick : controller.LeftStick.Value)
                                       : GetInput().GetType() == typeof(KeyboardDeviceInput) ? (controller as KeyboardDeviceInput).rightStick : controller.RightStick.Value;
 
         //Get camera direction
@@ -74,7 +74,7 @@ public class HumanoidPusherHoverboard : HumanoidPusher
         //and will give the charachter the abiltiy to shoot off ramps and jumps.
         if (setVelocity)
         {
-            Vector3 movement = movementSpeed * Time.fixedDeltaTime * (leftStickInput.x * camRight + leftStickInput.y * camForward).normalized;
+            Vector3 movement = movementSpeed * Time.fixedDeltaTime * (stickInput.x * camRight + stickInput.y * camForward).normalized;
 
 
             //Apply them to the RB
@@ -100,7 +100,7 @@ public class HumanoidPusherHoverboard : HumanoidPusher
             
         }
         else {
-            Vector3 movement = movementSpeed * Time.fixedDeltaTime * (leftStickInput.x * camRight + leftStickInput.y * camForward).normalized;
+            Vector3 movement = movementSpeed * Time.fixedDeltaTime * (stickInput.x * camRight + stickInput.y * camForward).normalized;
             // The slope push is added only while there is stick input, so an idle board gets no
             // upward force.
             if (slopeHelper && movement.sqrMagnitude > 0)
