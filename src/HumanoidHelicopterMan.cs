@@ -98,7 +98,7 @@ public class HumanoidHelicopterMan : HumanoidPuller
 	protected override void FixedUpdate ()
 	{
 		InputDevice inputDevice = this.GetInput();
-		Vector2 playeruserInput = (isLeft) ? ( (this.GetInput().GetType() == typeof(KeyboardDeviceInput)) ? (inputDevice as KeyboardDeviceInput).leftStick : inputDevice.LeftStick.Value ) : ( (this.GetInput().GetType() == typeof(KeyboardDeviceInput)) ? (inputDevice as KeyboardDeviceInput).rightStick : inputDevice.RightStick.Value);
+		Vector2 stickInput = (isLeft) ? ( (this.GetInput().GetType() == typeof(KeyboardDeviceInput)) ? (inputDevice as KeyboardDeviceInput).leftStick : inputDevice.LeftStick.Value ) : ( (this.GetInput().GetType() == typeof(KeyboardDeviceInput)) ? (inputDevice as KeyboardDeviceInput).rightStick : inputDevice.RightStick.Value);
 		Vector3 forward = playerCamera.transform.TransformDirection(Vector3.forward);
 		forward.y = 0;
 		forward = forward.normalized;
@@ -109,7 +109,7 @@ public class HumanoidHelicopterMan : HumanoidPuller
 		{
 			// Normalising makes any stick tilt give the full movementSpeed * fixedDeltaTime. A
 			// zero stick stays zero, because normalizing a zero vector returns zero.
-			Vector3 movementForce = this.movementSpeed * Time.fixedDeltaTime * (playeruserInput.x * right + playeruserInput.y * forward).normalized;
+			Vector3 movementForce = this.movementSpeed * Time.fixedDeltaTime * (stickInput.x * right + stickInput.y * forward).normalized;
 			// Tested before y is set, so only horizontal input decides between idle lift and
 			// active lift and rotor spin.
 			if(movementForce.sqrMagnitude <= 0f)
@@ -155,7 +155,7 @@ public class HumanoidHelicopterMan : HumanoidPuller
 		}
 		else
 		{
-			Vector3 movementForce = this.movementSpeed * Time.fixedDeltaTime * (playeruserInput.x * right + playeruserInput.y * forward).normalized;
+			Vector3 movementForce = this.movementSpeed * Time.fixedDeltaTime * (stickInput.x * right + stickInput.y * forward).normalized;
 
 			if(movementForce.sqrMagnitude <= 0f)
 			{

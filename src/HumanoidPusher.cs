@@ -50,7 +50,7 @@ public class HumanoidPusher : Pusher
 		InputDevice inputDevice = this.GetInput();
 		// A KeyboardDeviceInput is read through its own stick fields instead of the device
 		// controls.
-		Vector2 playeruserInput = (isLeft) ? ( (this.GetInput().GetType() == typeof(KeyboardDeviceInput)) ? (inputDevice as KeyboardDeviceInput).leftStick : inputDevice.LeftStick.Value ) : ( (this.GetInput().GetType() == typeof(KeyboardDeviceInput)) ? (inputDevice as KeyboardDeviceInput).rightStick : inputDevice.RightStick.Value);
+		Vector2 stickInput = (isLeft) ? ( (this.GetInput().GetType() == typeof(KeyboardDeviceInput)) ? (inputDevice as KeyboardDeviceInput).leftStick : inputDevice.LeftStick.Value ) : ( (this.GetInput().GetType() == typeof(KeyboardDeviceInput)) ? (inputDevice as KeyboardDeviceInput).rightStick : inputDevice.RightStick.Value);
 		Vector3 forward = playerCamera.transform.TransformDirection(Vector3.forward);
 		forward.y = 0;
 		forward = forward.normalized;
@@ -60,7 +60,7 @@ public class HumanoidPusher : Pusher
 		{
 			// Any tilt gives full speed, e.g. 100 * 0.02 = 2. Only x and z velocity are replaced,
 			// so y keeps gravity and any vertical motion.
-			Vector3 movementForce = this.movementSpeed * Time.fixedDeltaTime * (playeruserInput.x * right + playeruserInput.y * forward).normalized;
+			Vector3 movementForce = this.movementSpeed * Time.fixedDeltaTime * (stickInput.x * right + stickInput.y * forward).normalized;
 			Vector3 velocity = this.myRigidBody.velocity;
 			velocity.x = movementForce.x;
 			velocity.z = movementForce.z;
@@ -72,7 +72,7 @@ public class HumanoidPusher : Pusher
 		}
 		else
 		{
-			Vector3 movementForce = this.movementSpeed * Time.fixedDeltaTime * (playeruserInput.x * right + playeruserInput.y * forward).normalized;
+			Vector3 movementForce = this.movementSpeed * Time.fixedDeltaTime * (stickInput.x * right + stickInput.y * forward).normalized;
 			// The upward help is added only while moving. With slopeHelper off, y is forced to
 			// zero.
 			if(this.slopeHelper && movementForce.sqrMagnitude > 0f)
