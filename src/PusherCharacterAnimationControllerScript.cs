@@ -25,7 +25,7 @@ public class PusherCharacterAnimationControllerScript : MonoBehaviour
     protected Collider handTouchedObject = null;
 
     protected bool performingHeadIK = false;
-    protected float headdIKWeight = 0f;
+    protected float headIKWeight = 0f;
     protected Transform headTrackingTransform = null;
 
     protected virtual void Start()
@@ -105,18 +105,18 @@ public class PusherCharacterAnimationControllerScript : MonoBehaviour
 
         if (performingHeadIK && (headTrackingTransform != null) )
         {
-            if (headdIKWeight < 1)
+            if (headIKWeight < 1)
             {
-                headdIKWeight += 2f*Time.deltaTime;
+                headIKWeight += 2f*Time.deltaTime;
             }
 
             SetHeadIKPositions();
         }
         else
         {
-            if (headdIKWeight > 0)
+            if (headIKWeight > 0)
             {
-                headdIKWeight -= 3f*Time.deltaTime;
+                headIKWeight -= 3f*Time.deltaTime;
             }
 
             // Applied on every IK pass so the look weight also fades smoothly to zero.
@@ -126,7 +126,7 @@ public class PusherCharacterAnimationControllerScript : MonoBehaviour
 
     protected virtual void SetHeadIKPositions()
     {
-        animator.SetLookAtWeight( headdIKWeight );
+        animator.SetLookAtWeight( headIKWeight );
 
         if (headTrackingTransform != null)
         {
