@@ -204,9 +204,9 @@ public class HumanoidPusher : Pusher
 				field.SetValue(c, field.GetValue(this.animator));
 			}
 
-			Type oldType = newHumanoidScript.GetType();
-			System.Reflection.FieldInfo[] fields2 = oldType.GetFields();
-			foreach (System.Reflection.FieldInfo field in fields2) 
+			Type prefabScriptType = newHumanoidScript.GetType();
+			System.Reflection.FieldInfo[] prefabFields = prefabScriptType.GetFields();
+			foreach (System.Reflection.FieldInfo field in prefabFields) 
 			{
 				field.SetValue(c, field.GetValue(newHumanoidScript));
 			}
