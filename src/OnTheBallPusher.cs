@@ -27,9 +27,9 @@ public class OnTheBallPusher : HumanoidPusher
         }
         // Roll in degrees per unit travelled, taking one turn per π·scale units. Scale 2 gives 360
         // / 6.28 ≈ 57.3.
-        float radius = sphere.transform.lossyScale.x;
-        float circumfrence = Mathf.PI * radius;
-        rotationalSpeed = 360 / circumfrence;
+        float diameter = sphere.transform.lossyScale.x;
+        float circumference = Mathf.PI * diameter;
+        rotationalSpeed = 360 / circumference;
     }
 
     public override void OnCollisionEnter(Collision collision)
