@@ -139,8 +139,7 @@ public class Pusher : MonoBehaviour
         InputDevice inputDevice = GetInput();
         // isLeft selects the left stick, otherwise the right. Keyboard devices expose their own
         // stick fields.
-        var result = isLeft ? GetInput().GetType() == typeof(KeyboardDeviceInput) ? (inputDevice as KeyboardDeviceInput).leftStick : inputDevice.LeftStick.Value : GetInput().GetType() == typeof(KeyboardDeviceInput) ? (inputDevice as KeyboardDeviceInput).rightStick : inputDevice.RightStick.Value;
-        return result;
+        return isLeft ? GetInput().GetType() == typeof(KeyboardDeviceInput) ? (inputDevice as KeyboardDeviceInput).leftStick : inputDevice.LeftStick.Value : GetInput().GetType() == typeof(KeyboardDeviceInput) ? (inputDevice as KeyboardDeviceInput).rightStick : inputDevice.RightStick.Value;
     }
 
     public virtual void Kill()
