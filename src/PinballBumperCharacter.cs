@@ -28,11 +28,11 @@ public class PinballBumperCharacter : HumanoidPusher
                                       ? (device as KeyboardDeviceInput).rightStick
                                       : device.RightStick.Value;
 
-        Vector3 temp = playerCamera.transform.TransformDirection(Vector3.forward);
-        temp.y = 0;
-        temp = temp.normalized;
+        Vector3 forward = playerCamera.transform.TransformDirection(Vector3.forward);
+        forward.y = 0;
+        forward = forward.normalized;
 
-        Vector3 right = new Vector3(temp.z, 0, -temp.x);
+        Vector3 right = new Vector3(forward.z, 0, -forward.x);
 
         // Normalizing means any non-zero stick gives full speed, movementSpeed × fixedDeltaTime.
         Vector3 movement = movementSpeed * Time.fixedDeltaTime * (stickInput.x * right).normalized;
