@@ -58,10 +58,10 @@ public class BayonVehicleHumanoid : HumanoidPusher {
         if (movementVector.sqrMagnitude > 0) {
             animator.transform.localRotation = Quaternion.LookRotation(invertAnimator ? -movementVector : movementVector, Vector2.up);
         }
-        Vector3 forward = animator.transform.rotation.eulerAngles;
-        forward.x = 0;
-        forward.z = 0;
-        animator.transform.rotation = Quaternion.Euler(forward);
+        Vector3 eulerAngles = animator.transform.rotation.eulerAngles;
+        eulerAngles.x = 0;
+        eulerAngles.z = 0;
+        animator.transform.rotation = Quaternion.Euler(eulerAngles);
     }
 
     public override void FixAfterDuplicate(GameObject original) {
