@@ -164,7 +164,7 @@ public class HumanoidPusher : Pusher
 	public void LoadHumanoid(Humanoids humanoid)
 	{
 		GameObject humanoidPrefab = Resources.Load("Humanoids/" + humanoid.ToString() + "Prefab") as GameObject;
-		GameObject newHumanoid = (GameObject.Instantiate(humanoidPrefab) as GameObject);
+		GameObject newHumanoid = GameObject.Instantiate(humanoidPrefab);
 		PusherCharacterAnimationControllerScript newHumanoidScript = newHumanoid.GetComponent<PusherCharacterAnimationControllerScript>();
 		newHumanoid.transform.SetParent(this.animator.gameObject.transform.parent);
 		newHumanoid.transform.localRotation = this.animator.gameObject.transform.localRotation;
