@@ -34,7 +34,7 @@ public class HumanoidPusherHoverboard : HumanoidPusher
 
         if (flyingfix && collision.gameObject.tag == "Terrain")
         {
-            touchedTerrainsCoutns++;
+            touchedTerrainCounts++;
         }
     }
     public override void OnCollisionExit(Collision collision)
@@ -43,7 +43,7 @@ public class HumanoidPusherHoverboard : HumanoidPusher
 
         if (flyingfix && collision.gameObject.tag == "Terrain")
         {
-            touchedTerrainsCoutns--;
+            touchedTerrainCounts--;
         }
     }
 
@@ -52,14 +52,14 @@ public class HumanoidPusherHoverboard : HumanoidPusher
     /// Number of terrain colliders touching the board right now. Zero or less counts as airborne
     /// for flyingfix.
     /// </summary>
-    private int touchedTerrainsCoutns;
+    private int touchedTerrainCounts;
 
     protected override void FixedUpdate()
     {
         
         //Get Controller Input
         InputDevice controller = GetInput();
-        Vector2 leftStickInput = isLeft ? (GetInput().GetType() == typeof(KeyboardDeviceInput) ? (controller as KeyboardDeviceInput).leftStick : controller.LeftStick.Value)
+        Vector2 stickInput = isLeft ? (GetInput().GetType() == typeof(KeyboardDeviceInput) ? (controller as KeyboardDeviceInput).leftStick : controller.LeftStick.Value)
                                       : GetInput().GetType() == typeof(KeyboardDeviceInput) ? (controller as KeyboardDeviceInput).rightStick : controller.RightStick.Value;
 
         //Get camera direction
@@ -74,7 +74,7 @@ public class HumanoidPusherHoverboard : HumanoidPusher
         //and will give the charachter the abiltiy to shoot off ramps and jumps.
         if (setVelocity)
         {
-            Vector3 movement = movementSpeed * Time.fixedDeltaTime * (leftStickInput.x * camRight + leftStickInput.y * camForward).normalized;
+            Vector3 movement = movementSpeed * Time.fixedDeltaTime * (stickInput.x * camRight + stickInput.y * camForward).normalized;
 
 
             //Apply them to the RB
@@ -100,7 +100,7 @@ public class HumanoidPusherHoverboard : HumanoidPusher
             
         }
         else {
-            Vector3 movement = movementSpeed * Time.fixedDeltaTime * (leftStickInput.x * camRight + leftStickInput.y * camForward).normalized;
+            Vector3 movement = movementSpeed * Time.fixedDeltaTime * (stickInput.x * camRight + stickInput.y * camForward).normalized;
             // The slope push is added only while there is stick input, so an idle board gets no
             // upward force.
             if (slopeHelper && movement.sqrMagnitude > 0)
@@ -114,7 +114,7 @@ public class HumanoidPusherHoverboard : HumanoidPusher
 
             // Extra downward push while off terrain, e.g. 25 × 0.02 s = 0.5 taken from y each
             // step, on top of any slope help.
-            if (flyingfix && touchedTerrainsCoutns <= 0)
+            if (flyingfix && touchedTerrainCounts <= 0)
             {
                 movement.y -= Time.fixedDeltaTime * 25.0f;
             }
