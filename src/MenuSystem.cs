@@ -176,22 +176,22 @@ public class MenuSystem : Singleton<MenuSystem> {
 
 		if (menuSystemInputModule.inputMode == InputModule.InputMode.Buttons)
 		{
-			InputDevice ID = null;
+			InputDevice inputDevice = null;
 			// With an exclusive controller set, for example by the text-entry pop-ups, only that
 			// device navigates the menus.
 			if(exclusiveController == ControllerID.Any)
 			{
-				ID = ControllerInputManager.instance.GetInputInstance(ControllerID.Any);
+				inputDevice = ControllerInputManager.instance.GetInputInstance(ControllerID.Any);
 			}
 			else
 			{
-				ID = ControllerInputManager.instance.GetInputInstance(exclusiveController);
+				inputDevice = ControllerInputManager.instance.GetInputInstance(exclusiveController);
 			}
-            if (ID != null)
+            if (inputDevice != null)
             {
-                if (ID.GetType() == typeof(KeyboardDeviceInput))
+                if (inputDevice.GetType() == typeof(KeyboardDeviceInput))
                 {
-                    KeyboardDeviceInput keyboardInput = ID as KeyboardDeviceInput;
+                    KeyboardDeviceInput keyboardInput = inputDevice as KeyboardDeviceInput;
                     // Back returns before movement and submit are set, so they are not updated on
                     // a frame where back was pressed.
                     if (keyboardInput.BackButtonDown)
@@ -206,7 +206,7 @@ public class MenuSystem : Singleton<MenuSystem> {
 				}
 				else
 				{	
-					if(ID.Action2.WasPressed)
+					if(inputDevice.Action2.WasPressed)
                     {
                         if (activeMenu != null)
 							activeMenu.BackButtonPressed();
@@ -216,42 +216,42 @@ public class MenuSystem : Singleton<MenuSystem> {
 					Vector2 movement = Vector2.zero;
 					// The left stick takes precedence over the d-pad. Each axis is snapped to -1,
 					// 0 or 1 at a 0.5 threshold, so diagonals give both axes.
-					if(ID.LeftStick.IsPressed)
+					if(inputDevice.LeftStick.IsPressed)
 					{
-						if(ID.LeftStickUp.Value > 0.5f)
+						if(inputDevice.LeftStickUp.Value > 0.5f)
 						{
 							movement.y = 1.0f;
 						}
-						else if(ID.LeftStickDown.Value > 0.5f)
+						else if(inputDevice.LeftStickDown.Value > 0.5f)
 						{
 							movement.y = -1.0f;
 						}
 
-						if(ID.LeftStickLeft.Value > 0.5f)
+						if(inputDevice.LeftStickLeft.Value > 0.5f)
 						{
 							movement.x = -1.0f;
 						}
-						else if(ID.LeftStickRight.Value > 0.5f)
+						else if(inputDevice.LeftStickRight.Value > 0.5f)
 						{
 							movement.x = 1.0f;
 						}
 					}
-					else if(ID.DPad.IsPressed)
+					else if(inputDevice.DPad.IsPressed)
 					{
-						if(ID.DPadUp.Value > 0.5f)
+						if(inputDevice.DPadUp.Value > 0.5f)
 						{
 							movement.y = 1.0f;
 						}
-						else if(ID.DPadDown.Value > 0.5f)
+						else if(inputDevice.DPadDown.Value > 0.5f)
 						{
 							movement.y = -1.0f;
 						}
 
-						if(ID.DPadLeft.Value > 0.5f)
+						if(inputDevice.DPadLeft.Value > 0.5f)
 						{
 							movement.x = -1.0f;
 						}
-						else if(ID.DPadRight.Value > 0.5f)
+						else if(inputDevice.DPadRight.Value > 0.5f)
 						{
 							movement.x = 1.0f;
 						}
@@ -260,9 +260,9 @@ public class MenuSystem : Singleton<MenuSystem> {
 					menuSystemInputModule.SetMovementVector(movement);
 					// Start counts as submit only on devices that report a Start control, so
 					// GetControl is never asked for one that is absent.
-					menuSystemInputModule.SetSubmitButtonPressed( ID.Action1.WasPressed
-                        || (ID.HasControl(InControl.InputControlType.Start) && ID.GetControl(InControl.InputControlType.Start).WasPressed )
-                        || ID.Command.WasPressed );
+					menuSystemInputModule.SetSubmitButtonPressed( inputDevice.Action1.WasPressed
+                        || (inputDevice.HasControl(InControl.InputControlType.Start) && inputDevice.GetControl(InControl.InputControlType.Start).WasPressed )
+                        || inputDevice.Command.WasPressed );
 				}
 			}
 		}

@@ -154,10 +154,10 @@ public class Pushed : MonoBehaviour
     {
         if (checkForInputToTutorial)
         {
-            InputDevice inputID = Singleton<ControllerInputManager>.instance.GetInputInstance( playerControls );
+            InputDevice inputDevice = Singleton<ControllerInputManager>.instance.GetInputInstance( playerControls );
             // Keyboard devices report the action through AButtonPressed. Other devices use
             // Action1.
-            bool actionButtonPressed = inputID.GetType() == typeof(KeyboardDeviceInput) ? (inputID as KeyboardDeviceInput).AButtonPressed : inputID.Action1.IsPressed;
+            bool actionButtonPressed = inputDevice.GetType() == typeof(KeyboardDeviceInput) ? (inputDevice as KeyboardDeviceInput).AButtonPressed : inputDevice.Action1.IsPressed;
             if (actionButtonPressed)
             {
                 checkForInputToTutorial = false;
@@ -194,14 +194,14 @@ public class Pushed : MonoBehaviour
 
     protected virtual InputDevice GetInput()
 	{
-        InputDevice inputID;
+        InputDevice inputDevice;
 
         if (playerControls == ControllerID.Any)
-            inputID = Singleton<ControllerInputManager>.instance.GetInputInstance( ControllerID.Any );
+            inputDevice = Singleton<ControllerInputManager>.instance.GetInputInstance( ControllerID.Any );
         else
-            inputID = Singleton<ControllerInputManager>.instance.GetInputInstance( playerControls );
+            inputDevice = Singleton<ControllerInputManager>.instance.GetInputInstance( playerControls );
 
-        return inputID;
+        return inputDevice;
 	}
 
     protected virtual void OnCollisionEnter(Collision collision)

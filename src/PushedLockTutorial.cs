@@ -47,8 +47,8 @@ public class PushedLockTutorial : MonoBehaviour
 
 	private void CheckAndRemove()
 	{
-        InputDevice inputID = Singleton<ControllerInputManager>.instance.GetInputInstance( playerControls );
-        bool actionButtonPressed = inputID.GetType() == typeof(KeyboardDeviceInput) ? (inputID as KeyboardDeviceInput).AButtonPressed : inputID.Action1.IsPressed;
+        InputDevice inputDevice = Singleton<ControllerInputManager>.instance.GetInputInstance( playerControls );
+        bool actionButtonPressed = inputDevice.GetType() == typeof(KeyboardDeviceInput) ? (inputDevice as KeyboardDeviceInput).AButtonPressed : inputDevice.Action1.IsPressed;
         if (actionButtonPressed)
 		{
 			// Set before fading so that holding the button does not start another fade coroutine.

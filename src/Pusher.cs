@@ -124,14 +124,14 @@ public class Pusher : MonoBehaviour
 
     protected virtual InputDevice GetInput()
 	{
-        InputDevice inputID;
+        InputDevice inputDevice;
 
         if (playerControls == ControllerID.Any)
-            inputID = Singleton<ControllerInputManager>.instance.GetInputInstance( ControllerID.Any );
+            inputDevice = Singleton<ControllerInputManager>.instance.GetInputInstance( ControllerID.Any );
         else
-            inputID = Singleton<ControllerInputManager>.instance.GetInputInstance( playerControls );         
+            inputDevice = Singleton<ControllerInputManager>.instance.GetInputInstance( playerControls );         
 
-        return inputID;
+        return inputDevice;
 	}
 
     public Vector2 GetScrubbedMovementVector()
