@@ -64,7 +64,7 @@ public class AudioController : MonoBehaviour {
         UpdateTrackedPositionedAudioSource();
     }
 
-    public void AdjsutVolumeForMultiplayer() {
+    public void AdjustVolumeForMultiplayer() {
         int playerCount = Singleton<MultiplayerController>.instance.GetRegisteredPlayerCount();
 
         // One player or cooperative mode keeps 0 dB; each extra competitive player lowers effects

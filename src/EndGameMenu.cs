@@ -99,14 +99,14 @@ public class EndGameMenu : FullScreenMenu
     /// <summary>
     /// Rest position of the unlock pop-up. It hides 400 units below, at (0, -325).
     /// </summary>
-    Vector2 unlockedContaienrIn = new Vector2(0, 75);
+    Vector2 unlockedContainerIn = new Vector2(0, 75);
     float unlockedMovementMagnitude = 400;
 
     protected override void Start()
     {
         base.Start();
 
-        unlockedContainerTransform.anchoredPosition = unlockedContaienrIn + unlockedMovementMagnitude * Vector2.down;
+        unlockedContainerTransform.anchoredPosition = unlockedContainerIn + unlockedMovementMagnitude * Vector2.down;
 
         ContinueButton.interactable = false;
 
@@ -438,11 +438,11 @@ public class EndGameMenu : FullScreenMenu
         foreach (HatID hat in unlockedHats)
         {
             unlockedText.text = "Unlocked " + Hat.GetHatName(hat);
-            Sprite hatiamge = Resources.Load<Sprite>("Images/Hats/" + hat.ToString());
+            Sprite hatImage = Resources.Load<Sprite>("Images/Hats/" + hat.ToString());
             // Hats without a sprite under Images/Hats fall back to the NullHat sprite.
-            if (hatiamge != null)
+            if (hatImage != null)
             {
-                unlockedImage.sprite = hatiamge;
+                unlockedImage.sprite = hatImage;
             }
             else
             {
@@ -469,7 +469,7 @@ public class EndGameMenu : FullScreenMenu
 
         float timer = 0;
 
-        unlockedContainerTransform.anchoredPosition = unlockedContaienrIn + unlockedMovementMagnitude * Vector2.down;
+        unlockedContainerTransform.anchoredPosition = unlockedContainerIn + unlockedMovementMagnitude * Vector2.down;
 
         AudioController.instance.PlaySound(SoundEnum.Unlock, transform.position, AudioGroupEnum.UI, 0.75f);
 
@@ -481,11 +481,11 @@ public class EndGameMenu : FullScreenMenu
 
             float percent = (1 - (timer / inTime));
 
-            unlockedContainerTransform.anchoredPosition = unlockedContaienrIn + Easing.Quadratic.Out(percent) * unlockedMovementMagnitude * Vector2.down;
+            unlockedContainerTransform.anchoredPosition = unlockedContainerIn + Easing.Quadratic.Out(percent) * unlockedMovementMagnitude * Vector2.down;
         }
 
         // Snaps to rest, since the last frame's timer can overshoot inTime.
-        unlockedContainerTransform.anchoredPosition = unlockedContaienrIn;
+        unlockedContainerTransform.anchoredPosition = unlockedContainerIn;
 
         yield return new WaitForSecondsRealtime(1.1f);
 
@@ -500,10 +500,10 @@ public class EndGameMenu : FullScreenMenu
             float percent = (timer / inTime);
 
             // -400 times up is 400 down, so this slides the pop-up back below the way it came in.
-            unlockedContainerTransform.anchoredPosition = unlockedContaienrIn + Easing.Quadratic.In(percent) * -unlockedMovementMagnitude * Vector2.up;
+            unlockedContainerTransform.anchoredPosition = unlockedContainerIn + Easing.Quadratic.In(percent) * -unlockedMovementMagnitude * Vector2.up;
         }
 
-        unlockedContainerTransform.anchoredPosition = unlockedContaienrIn + unlockedMovementMagnitude * Vector2.down;
+        unlockedContainerTransform.anchoredPosition = unlockedContainerIn + unlockedMovementMagnitude * Vector2.down;
 
         yield return null;
     }

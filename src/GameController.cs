@@ -469,7 +469,7 @@ public class GameController : Singleton<GameController>
         }
 
         AudioController.instance.AssignCameras(new List<GameCamera>(playerCameras.Values));
-        AudioController.instance.AdjsutVolumeForMultiplayer();
+        AudioController.instance.AdjustVolumeForMultiplayer();
 
         yield return null;
 

@@ -51,36 +51,36 @@ public class RoundController : MonoBehaviour {
 	}
 
 	private int playerIndex;
-	private LevelDefinition playerLevelDefiniton;
+	private LevelDefinition playerLevelDefinition;
 	private ControllerID playerControls;
 	private GameCamera playerCamera;
 	private InGameUI playerUI;
 
-	public void Initialize (int playerIndex, ControllerID playerControls,  LevelDefinition playerLevelDefiniton, GameCamera playerCamera, InGameUI playerUI) {
+	public void Initialize (int playerIndex, ControllerID playerControls,  LevelDefinition playerLevelDefinition, GameCamera playerCamera, InGameUI playerUI) {
 		this.playerIndex = playerIndex;
-		this.playerLevelDefiniton = playerLevelDefiniton;
+		this.playerLevelDefinition = playerLevelDefinition;
 		this.playerControls = playerControls;
 		this.playerCamera = playerCamera;
 		this.playerUI = playerUI;
 
 		// Every round of the level is bound to this player's controls and camera. roundNumber
 		// restarts at 0.
-		for(int i = 0; i < playerLevelDefiniton.GetRoundCount(); i ++) {
-			playerLevelDefiniton.GetRoundInstance(i).Initialize(playerControls, playerCamera, this);
+		for(int i = 0; i < playerLevelDefinition.GetRoundCount(); i ++) {
+			playerLevelDefinition.GetRoundInstance(i).Initialize(playerControls, playerCamera, this);
 		}
 		roundNumber = 0;
 	}
 
-	public void InitializeCooperative (LevelDefinition playerLevelDefiniton, GameCamera playerCamera, InGameUI playerUI) {
+	public void InitializeCooperative (LevelDefinition playerLevelDefinition, GameCamera playerCamera, InGameUI playerUI) {
 		this.playerIndex = 0;
-		this.playerLevelDefiniton = playerLevelDefiniton;
+		this.playerLevelDefinition = playerLevelDefinition;
 		// Cooperative mode always uses player index 0 and ControllerID.Any.
 		this.playerControls = ControllerID.Any;
 		this.playerCamera = playerCamera;
 		this.playerUI = playerUI;
 
-		for(int i = 0; i < playerLevelDefiniton.GetRoundCount(); i ++) {
-			playerLevelDefiniton.GetRoundInstance(i).InitializeCooperative(playerCamera, this);
+		for(int i = 0; i < playerLevelDefinition.GetRoundCount(); i ++) {
+			playerLevelDefinition.GetRoundInstance(i).InitializeCooperative(playerCamera, this);
 		}
 		roundNumber = 0;
 	}
@@ -91,7 +91,7 @@ public class RoundController : MonoBehaviour {
 
 	public int GetRoundScore (int round)
 	{
-		float score = playerLevelDefiniton.GetRoundInstance(round).ScoreRound();
+		float score = playerLevelDefinition.GetRoundInstance(round).ScoreRound();
 
 		// Rounded up and clamped to 0..100, so 99.2 gives 100 and -3 gives 0.
 		int returnScore = Mathf.CeilToInt(score);
@@ -114,11 +114,11 @@ public class RoundController : MonoBehaviour {
 	void StartRound_Enter () {
 		// When every round has been played, this logs and stays in StartRound without starting
 		// anything.
-		if(roundNumber >= playerLevelDefiniton.GetRoundCount ()) {
+		if(roundNumber >= playerLevelDefinition.GetRoundCount ()) {
 			Debug.Log ("end that round already");
 			return;
 		}
-		currentRound = playerLevelDefiniton.GetRoundInstance (roundNumber);
+		currentRound = playerLevelDefinition.GetRoundInstance (roundNumber);
 		// Incremented after the fetch, so it counts rounds started.
 		roundNumber++;
 		playerUI.SetCircleProgress (0f);

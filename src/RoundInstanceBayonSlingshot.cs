@@ -14,7 +14,7 @@ public class RoundInstanceBayonSlingshot : RoundInstanceBayon
     public LineRenderer pullManRenderer;
     public LineRenderHelper pullManHelper;
     public Transform thePullMan;
-    private Vector3 thePullManPositon;
+    private Vector3 thePullManPosition;
 
     public List<GameObject> helicopterMenGos;
     public List<Vector3> helimanOffsets;
@@ -134,9 +134,9 @@ public class RoundInstanceBayonSlingshot : RoundInstanceBayon
     {
         // The pull man's position is read again after one frame, so the first drag delta in Update
         // starts from where he settled. Update does nothing until initialized is set.
-        thePullManPositon = thePullMan.position;
+        thePullManPosition = thePullMan.position;
         yield return null;
-        thePullManPositon = thePullMan.position;
+        thePullManPosition = thePullMan.position;
         initialized = true;
         // Twelve steps of 1.05 s each, so about 12.6 s pass from activation to launch.
         Debug.Log("12");
@@ -232,8 +232,8 @@ public class RoundInstanceBayonSlingshot : RoundInstanceBayon
         // the same amount, and the men stay pinned at their stored offsets.
         if (!launched && initialized)
         {
-            Vector3 delta = thePullMan.position - thePullManPositon;
-            thePullManPositon = thePullMan.position;
+            Vector3 delta = thePullMan.position - thePullManPosition;
+            thePullManPosition = thePullMan.position;
 
             slingShotGO.transform.position += delta;
             Vector3 slingShotDelta = slingShotGO.transform.position - slingShotPos;

@@ -13,7 +13,7 @@ public class RoundInstanceEIRaftAdventure : RoundInstanceEasterIsland
 
     public bool isWater;
 
-    AudioSource raftMovmentSound;
+    AudioSource raftMovementSound;
     float raftSpeed = 3;
 
     public override float ScoreRound()
@@ -21,9 +21,9 @@ public class RoundInstanceEIRaftAdventure : RoundInstanceEasterIsland
         // Scoring ends the drift. The coroutine and the looping sound object are torn down before
         // the base score is taken.
         StopAllCoroutines();
-        if (raftMovmentSound != null)
+        if (raftMovementSound != null)
         {
-            Destroy(raftMovmentSound.gameObject);
+            Destroy(raftMovementSound.gameObject);
         }
 
         return base.ScoreRound();
@@ -31,10 +31,10 @@ public class RoundInstanceEIRaftAdventure : RoundInstanceEasterIsland
 
     void OnDisable()
     {
-        if (raftMovmentSound != null)
+        if (raftMovementSound != null)
         {
             StopAllCoroutines();
-            Destroy(raftMovmentSound.gameObject);
+            Destroy(raftMovementSound.gameObject);
         }
     }
 
@@ -54,15 +54,15 @@ public class RoundInstanceEIRaftAdventure : RoundInstanceEasterIsland
 
         if (isWater)
         {
-            raftMovmentSound = AudioController.instance.PlayMovingPositioned(SoundEnum.WaterLoop2, raft.transform);
-            raftMovmentSound.loop = true;
-            raftMovmentSound.volume = 0.2f;
+            raftMovementSound = AudioController.instance.PlayMovingPositioned(SoundEnum.WaterLoop2, raft.transform);
+            raftMovementSound.loop = true;
+            raftMovementSound.volume = 0.2f;
         }
         else
         {
-            raftMovmentSound = AudioController.instance.PlayMovingPositioned(SoundEnum.BubbleLoop, raft.transform);
-            raftMovmentSound.loop = true;
-            raftMovmentSound.volume = 0.5f;
+            raftMovementSound = AudioController.instance.PlayMovingPositioned(SoundEnum.BubbleLoop, raft.transform);
+            raftMovementSound.loop = true;
+            raftMovementSound.volume = 0.5f;
         }
 
         // Each leg runs from idx-1 to idx. With fewer than two positions the raft never moves, but
@@ -108,9 +108,9 @@ public class RoundInstanceEIRaftAdventure : RoundInstanceEasterIsland
             raftSpeed += .1f;
         }
 
-        if (raftMovmentSound != null)
+        if (raftMovementSound != null)
         {
-            raftMovmentSound.Stop();
+            raftMovementSound.Stop();
         }
     }
 

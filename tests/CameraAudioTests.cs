@@ -68,7 +68,7 @@ public class CameraAudioTests
             MultiplayerController.instance.AddPlayer("P" + i, (ControllerID)(i + 1));
         MultiplayerController.instance.SetCooperativeMode(coop);
         Audio.masterMixer.SetFloat("SFXMasterVolume", 7f);
-        Audio.AdjsutVolumeForMultiplayer();
+        Audio.AdjustVolumeForMultiplayer();
         Assert.Equal(db, Game.Mixer("SFXMasterVolume"));
     }
 
