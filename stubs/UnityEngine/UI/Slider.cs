@@ -14,19 +14,17 @@ namespace UnityEngine.UI
         public bool wholeNumbers;
         [SerializeField] float m_value;
         [SerializeField] SliderEvent m_onValueChanged = new SliderEvent();
-        [NonSerialized] bool m_pastAwake;
 
         public SliderEvent onValueChanged { get { return m_onValueChanged; } set { m_onValueChanged = value; } }
         public virtual float value { get { return wholeNumbers ? MathF.Round(m_value) : m_value; } set { Set(value, true); } }
 
-        protected override void Awake() { base.Awake(); m_pastAwake = true; }
         protected override void OnEnable() { base.OnEnable(); Set(m_value, false); }
 
         // Clamped (and rounded when wholeNumbers); onValueChanged only on a real change. Before
         // Awake (a view or scene being built) the value is stored as given, like a serialized one.
         protected virtual void Set(float input, bool sendCallback)
         {
-            if (!m_pastAwake) { m_value = input; return; }
+            if (!m_awoken) { m_value = input; return; }
             float v = input < minValue ? minValue : input > maxValue ? maxValue : input;
             if (wholeNumbers) v = MathF.Round(v);
             if (m_value == v) return;
